@@ -1,0 +1,49 @@
+using System.Collections.Generic;
+using System.Linq;
+using DoPatch.Tools;
+
+namespace DoPatch.Data
+{
+	public class ZipSourceData
+	{
+		private string _DIR;
+		public string DIR { get { return _DIR; } }
+
+		private string _FILEWITHEXTENSION;
+		public string FILEWITHEXTENSION { get { return _FILEWITHEXTENSION; } }
+
+		private string _FILE;
+		public string FILE { get { return _FILE; } }
+
+		private string _EXTENSION;
+		public string EXTENSION { get { return _EXTENSION; } }
+
+		public ZipSourceData(string path)
+		{
+			_FILEWITHEXTENSION = System.IO.Path.GetFileNameWithoutExtension(path);
+			_EXTENSION = System.IO.Path.GetExtension(path);
+			_FILE = System.IO.Path.GetFileName(path);
+			// DIR is rebuilt from the path's segments, leaving out every one equal to the file
+			// name.
+			string[] dirs = PathTool.PathSplit(path);
+			List<string> dirList = new List<string>();
+			foreach (string s in dirs)
+			{
+				if (s != _FILE)
+				{
+					dirList.Add(s);
+				}
+			}
+			_DIR = PathTool.PathCombine(dirList.ToArray());
+		}
+
+		public ZipSourceData(string DIR, string FILE)
+		{
+			// This overload takes DIR as given, without splitting or combining.
+			_DIR = DIR;
+			_FILE = FILE;
+			_FILEWITHEXTENSION = System.IO.Path.GetFileNameWithoutExtension(FILE);
+			_EXTENSION = System.IO.Path.GetExtension(FILE);
+		}
+	}
+}

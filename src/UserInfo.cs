@@ -1,0 +1,32 @@
+using System;
+using System.Windows.Forms;
+
+namespace DoPatch
+{
+    /// <summary>
+    /// Message boxes are shown through handlers that the UI subscribes to.
+    /// </summary>
+    public class UserInfo
+    {
+        public static Action<string, string, MessageBoxIcon, Action, bool> evt_MessageOK;
+        public static Action<string, string, MessageBoxIcon, Action, Action> evt_MessageYseNo;
+
+        public static void MessageOK(string message, string caption, MessageBoxIcon icon, Action action = null, bool wait = true)
+        {
+            // With no handler subscribed, the call does nothing and no action is run.
+            if (evt_MessageOK != null)
+            {
+                evt_MessageOK(message, caption, icon, action,wait);
+            }
+        }
+
+        public static void MessageYseNo(string message, string caption, MessageBoxIcon icon, Action yesAction = null, Action noAction = null)
+        {
+            if (evt_MessageYseNo != null)
+            {
+                evt_MessageYseNo(message, caption, icon, yesAction, noAction);
+            }
+        }
+
+    }
+}
