@@ -14,7 +14,7 @@ using DoPatch.Tools;
 using DoPatch.Properties;
 using DoPatch.MainProgram;
 using WelviLin;
-using WelviLin.Patch;
+using GameStart = WelviLin.Patch.GameStart;
 
 namespace DoPatch {
     public partial class MainForm : Form {

@@ -386,7 +386,7 @@ namespace DoPatch
         {
             _loginServer = loginServer;
             // When group selection is off, the server choice is forced back to 0.
-            if (_loginServer.BoolSelectGroup == false)
+            if (_loginServer.BoolSelectGroup == LoginServer.BoolSelectGroupType.SelectFirstServer)
             {
                 _selectedServer = 0;
             }

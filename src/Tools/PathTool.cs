@@ -16,7 +16,7 @@ namespace DoPatch.Tools
         /// </summary>
         /// <param name="pathArray"></param>
         /// <returns></returns>
-        public static string URLCombine(string[] pathArray)
+        public static string URLCombine(params string[] pathArray)
         {
             // Joins URL parts: strips a leading "./" or "/", puts one "/" between parts, drops a
             // trailing slash from the last part, then URL-encodes each Big5 double-byte character.
@@ -167,7 +167,7 @@ namespace DoPatch.Tools
         /// </summary>
         /// <param name="pathArray"></param>
         /// <returns></returns>
-        public static string PathCombine(string[] pathArray)
+        public static string PathCombine(params string[] pathArray)
         {
             // Like URLCombine but separates with '\' and strips only a leading slash; "./" is kept
             // so relative paths stay relative. Example: {"C:\dir", "/f.txt"} gives "C:\dir\f.txt".
