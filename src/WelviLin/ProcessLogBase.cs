@@ -266,7 +266,11 @@ namespace WelviLin
                         }
                         request = null;
                         OnSendSuccess();
+                        // The next entry is sent only once this one is answered, so no entry is
+                        // sent twice and none is dequeued twice.
+                        SendRequest();
                     }, request);
+                    return;
                 }
                 catch (Exception e)
                 {
