@@ -2,7 +2,7 @@
 # (UnityEventLogAddress): takes each POST, appends its body as one line to a file, answers 200.
 # Usage: /usr/bin/python3 eventlog_receiver.py PORT FILE
 import sys
-from http.server import BaseHTTPRequestHandler, HTTPServer
+from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
 
 
 class Handler(BaseHTTPRequestHandler):
@@ -18,4 +18,4 @@ class Handler(BaseHTTPRequestHandler):
         pass
 
 
-HTTPServer(("127.0.0.1", int(sys.argv[1])), Handler).serve_forever()
+ThreadingHTTPServer(("127.0.0.1", int(sys.argv[1])), Handler).serve_forever()

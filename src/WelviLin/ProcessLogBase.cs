@@ -254,7 +254,7 @@ namespace WelviLin
                     // runs, which decides which queue gets dequeued.
                     request.BeginGetResponse(asynchronousResult =>
                     {
-                        var response = (HttpWebResponse)request.EndGetResponse(asynchronousResult);
+                        request.EndGetResponse(asynchronousResult).Close();
                         switch (queueType)
                         {
                             case LogQueueType.Last:
