@@ -59,11 +59,13 @@ namespace DoPatch.Tools
         public static void CreateCRCFile(Dictionary<string, Dictionary<string, CRCData>> datas, CRCTable.CRCTableType crcTableType, string dir)
         {
             StringBuilder sb = new StringBuilder();
-            foreach (var files in datas.Values)
+            // DIR and FILE are written as the table keys them: a client table keys its records
+            // in lower case, as CheckCRCManager looks them up.
+            foreach (var files in datas)
             {
-                foreach (CRCData data in files.Values)
+                foreach (var file in files.Value)
                 {
-                    sb.Append(string.Join(",", data.DIR, data.FILE, data.SIZE, data.CRC, data.DATE)).Append("\r\n");
+                    sb.Append(string.Join(",", files.Key, file.Key, file.Value.SIZE, file.Value.CRC, file.Value.DATE)).Append("\r\n");
                 }
             }
             string fileName = EnumExtenstions.GetDescription(crcTableType);

@@ -201,7 +201,7 @@ namespace DoPatch.Tests
                 Patcher.Click(exitX, exitY);
                 patcher.WaitExit();
                 Assert.Equal(Crc(patcher["gamedata.txt"]), new CRCTable(patcher["client.godZ"]).Datas[""]["gamedata.txt"].CRC);
-                Assert.Contains("god_crc.txtZ", new CRCTable(patcher["client_p.godZ"]).Datas[""].Keys);
+                Assert.Contains("god_crc.txtz", new CRCTable(patcher["client_p.godZ"]).Datas[""].Keys);
                 Assert.True(File.Exists(patcher["client_s.godZ"]));
                 string uploaded = Path.Combine(LocalServers.Root, "run", "ftp", DeviceId(patcher) + ".txtZ");
                 Assert.True(File.Exists(uploaded));
