@@ -48,7 +48,7 @@ namespace DoPatch.Tests
                 patcher.WaitLog("FirstDownload開始");
                 Assert.Contains("硬碟空間: ", patcher.Log);
                 Assert.Matches("記憶體空間: [0-9.]+ [KMGT]?B/ [0-9.]+ [KMGT]?B", patcher.Log);
-                Assert.Contains("當前連上的Server序號:0號", patcher.Log);
+                patcher.WaitLog("當前連上的Server序號:0號");
                 Assert.True(Patcher.Until(() => StartEvents > startEvents, 10));
                 Assert.Contains("MainForm", Windows);
             }
