@@ -40,8 +40,7 @@ static class ContentMaker
                 package.AddDirectory(folder, Path.GetFileName(folder));
                 package.Save(zip);
             }
-            Add(source, "", zip);
-            File.Delete(zip);
+            Add(source, "", zip, true);
         }
 
         Environment.CurrentDirectory = served;
@@ -53,17 +52,16 @@ static class ContentMaker
         {
             if (file.EndsWith(".csv"))
             {
-                LZSS.Instance.EncodeFile(file, Path.Combine(served, Path.GetFileName(file) + "Z"));
-                Add(patch, "", Path.Combine(served, Path.GetFileName(file) + "Z"));
-                File.Delete(Path.Combine(served, Path.GetFileName(file) + "Z"));
+                string compressed = Path.Combine(served, Path.GetFileName(file) + "Z");
+                LZSS.Instance.EncodeFile(file, compressed);
+                Add(patch, "", compressed, true);
             }
             else
             {
                 Add(patch, "", file);
             }
         }
-        Add(patch, "", Path.Combine(served, "god_crc.txtZ"));
-        File.Delete(Path.Combine(served, "god_crc.txtZ"));
+        Add(patch, "", Path.Combine(served, "god_crc.txtZ"), true);
         CRCTxtTool.CreateCRCFile(patch, CRCTable.CRCTableType.ServerCRCTable_Patch, ".\\");
         File.Copy(Path.Combine(content, "god_del.txt"), Path.Combine(served, "god_del.txt"), true);
         if (Directory.Exists(Path.Combine(content, "web")))
@@ -76,8 +74,8 @@ static class ContentMaker
         }
     }
 
-    /// <summary>Copies file to Data/dir and lists it with its size and CRC32.</summary>
-    static void Add(Dictionary<string, Dictionary<string, CRCData>> list, string dir, string file)
+    /// <summary>Copies (or, with move, moves) file to Data/dir and lists it with its size and CRC32.</summary>
+    static void Add(Dictionary<string, Dictionary<string, CRCData>> list, string dir, string file, bool move = false)
     {
         string name = Path.GetFileName(file);
         string target = Path.Combine(data, dir.Replace('\\', '/').TrimStart('/'), name);
@@ -90,5 +88,9 @@ static class ContentMaker
             list.Add(dir, new Dictionary<string, CRCData>());
         }
         list[dir][name] = new CRCData(dir, name, bytes.Length, CRC32Checker.CalCRC(bytes, bytes.Length, 0), date);
+        if (move)
+        {
+            File.Delete(file);
+        }
     }
 }
