@@ -21,9 +21,15 @@ namespace DoPatch.Tests
 
         static string EventsLog { get { return Patcher.Read(Path.Combine(LocalServers.Root, "run", "events.log")); } }
 
+        /// <summary>Where Mono keeps the patcher's registry key Software\DALVEREX\IDO.</summary>
+        static string Ido(Patcher patcher)
+        {
+            return Path.Combine(patcher.Home, ".mono", "registry", "CurrentUser", "software", "dalverex", "ido");
+        }
+
         static string DeviceId(Patcher patcher)
         {
-            string values = File.ReadAllText(Path.Combine(patcher.Home, ".mono", "registry", "CurrentUser", "software", "dalverex", "ido", "values.xml"));
+            string values = File.ReadAllText(Path.Combine(Ido(patcher), "values.xml"));
             return Regex.Match(values, "\"DeviceID\"\\s*type=\"string\">([^<]+)<").Groups[1].Value;
         }
 
@@ -109,7 +115,7 @@ namespace DoPatch.Tests
         {
             using (var patcher = new Patcher())
             {
-                string ido = Path.Combine(patcher.Home, ".mono", "registry", "CurrentUser", "software", "dalverex", "ido");
+                string ido = Ido(patcher);
                 Directory.CreateDirectory(ido);
                 File.WriteAllText(Path.Combine(ido, "values.xml"),
                     "<values>\n<value name=\"WindowIdx\"\ntype=\"int\">0</value>\n<value name=\"SelectIndex\"\ntype=\"int\">1</value>\n</values>\n");
