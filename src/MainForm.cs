@@ -921,7 +921,7 @@ namespace DoPatch {
 
             if (logo != null) {
                 // 如果開啟時間小於2000ms則Wait
-                if (watch_logo.Elapsed.Seconds < 2) {
+                if (watch_logo.Elapsed.TotalSeconds < 2) {
                     Wait(1500);
                 }
                 logo.Close();
@@ -942,6 +942,7 @@ namespace DoPatch {
             catch (Exception e) {
                 PatchDebug.LogError("ReadTable失敗:" + e.Message);
                 UserInfo.MessageOK("更新失敗，請嘗試\"重新更新\"再試一次，或是進行\"檔案修補\"重新檢查檔案的完整性", "警告", MessageBoxIcon.Error, CancelPatchAndShowForm);
+                return;
             }
             if (webBrowser_Main.Url == null || !webBrowser_Main.Url.Equals(delTable.WEB_ADDRESS)) {
                 try {
@@ -1576,9 +1577,13 @@ namespace DoPatch {
         }
         private void btn_Paint(object sender, PaintEventArgs e) {
             Button btn1 = sender as Button;
-            System.Drawing.Drawing2D.GraphicsPath GP = new System.Drawing.Drawing2D.GraphicsPath();
-            GP.AddEllipse(new Rectangle(-3, -3, btn1.Size.Width + 3, btn1.Size.Height + 3));
-            btn1.Region = new Region(GP);
+            using (System.Drawing.Drawing2D.GraphicsPath GP = new System.Drawing.Drawing2D.GraphicsPath()) {
+                GP.AddEllipse(new Rectangle(-3, -3, btn1.Size.Width + 3, btn1.Size.Height + 3));
+                Region oldRegion = btn1.Region;
+                btn1.Region = new Region(GP);
+                if (oldRegion != null)
+                    oldRegion.Dispose();
+            }
         }
 
         [DllImport("user32.dll", CharSet = CharSet.Auto)]

@@ -111,8 +111,10 @@ namespace DoPatch
                 }
                 catch
                 {
-                    // Returns before the upload when the copy or the encoding fails.
+                    // Returns before the upload when the copy or the encoding fails; a copy
+                    // already made is removed.
                     LogWarring("產生Log的加密複製文件失敗，上傳失敗");
+                    try { System.IO.File.Delete(patchLogName); } catch { }
                     return;
                 }
                 try

@@ -184,7 +184,12 @@ namespace DoPatch.Tools
         public void ManagerCheckStart(object obj, Action doneCallback, Action<string> errorCallback)
         {
             // All state from any earlier run is reset here. The lists and outputDatas are cleared,
-            // and new cancel sources are made, so a retry starts from nothing.
+            // and new cancel sources are made, so a retry starts from nothing. Workers of a run
+            // that stopped on an error end their current file first.
+            while (!allIdle)
+            {
+                Application.DoEvents();
+            }
             sw_manager.Reset();
             sw_manager.Start();
             DoneCallback = doneCallback;
@@ -274,7 +279,7 @@ namespace DoPatch.Tools
                         {
                             continue;
                         }
-                        if (key.Key.Substring(0, @"\unity".Length)!=@"\unity".ToLower())
+                        if (key.Key.Substring(0, @"\unity".Length).ToLower()!=@"\unity")
                         {
                             continue;
                         }
@@ -283,7 +288,7 @@ namespace DoPatch.Tools
                     {
                         if (key.Key.Length >= @"\unity".Length)
                         {
-                            if (key.Key.Substring(0, @"\unity".Length)==@"\unity".ToLower())
+                            if (key.Key.Substring(0, @"\unity".Length).ToLower()==@"\unity")
                             {
                                 continue;
                             }
@@ -372,7 +377,7 @@ namespace DoPatch.Tools
                                 // casing mismatch throws KeyNotFoundException.
                                 if (outputDatas[t1.Key][t2.Key].CRC != serverTable.Datas[t1.Key][t2.Key].CRC)
                                 {
-                                    if (t1.Key.Length>=@"\unity".Length&&t1.Key.Substring(0,@"\unity".Length)==@"\unity".ToLower())
+                                    if (t1.Key.Length>=@"\unity".Length&&t1.Key.Substring(0,@"\unity".Length).ToLower()==@"\unity")
                                     {
                                         unityNeedUpdate.Add(serverTable.Datas[t1.Key][t2.Key]);
                                     }

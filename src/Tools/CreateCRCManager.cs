@@ -124,6 +124,8 @@ namespace DoPatch.Tools
 
             nowProgress = 0;
             totalProgress = 0;
+            // The timer reports through this object even when no update event has come yet.
+            managerUpdateInfo = new Data.CreateCRCTxtInfo(sw_manager, nowProgress, totalProgress, MainForm.PatchState.None, string.Empty);
 
             cts = new CancellationTokenSource();
             cts_Form = new CancellationTokenSource();
@@ -305,6 +307,12 @@ namespace DoPatch.Tools
             {
                 UITimer.Tick -= UpdateHandler;
                 UITimer.Stop();
+            }
+
+            // The timer's abort branch no longer runs, so the worker is stopped here.
+            if (childThread != null)
+            {
+                childThread.Abort();
             }
 
             if (evt_Cancel != null)

@@ -366,12 +366,19 @@ namespace DoPatch.Tools
                                     // Before downloading, the client record is set to size 0, CRC
                                     // 0 and a default date. If the run stops partway, the file no
                                     // longer matches its old record. ThreadDownloadDone writes the
-                                    // server record only after the file succeeds.
-                                    Program.clientCRCTable.Datas[dirName.ToLower()][fileName.ToLower()] = new CRCData(dirName.ToLower(), fileName.ToLower(), 0, 0, new DateTime().ToString("ddd MMM dd HH:mm:ss yyyy", System.Globalization.CultureInfo.CreateSpecificCulture("en-US")));
+                                    // server record only after the file succeeds. The tables are
+                                    // written under the lock that the callbacks take.
+                                    lock (Program.locker)
+                                    {
+                                        Program.clientCRCTable.Datas[dirName.ToLower()][fileName.ToLower()] = new CRCData(dirName.ToLower(), fileName.ToLower(), 0, 0, new DateTime().ToString("ddd MMM dd HH:mm:ss yyyy", System.Globalization.CultureInfo.CreateSpecificCulture("en-US")));
+                                    }
                                     connectors[parameter.ThreadNum].Download(parameter.Type, parameter.ServerIPs[ipNumber], size, dirName, fileName, parameter.LocalRoot, 0, crc);
                                     break;
                                 case DownloadType.PatchDownload:
-                                    Program.clientCRCTable_Patch.Datas[dirName.ToLower()][fileName.ToLower()] = new CRCData(dirName.ToLower(), fileName.ToLower(), 0, 0, new DateTime().ToString("ddd MMM dd HH:mm:ss yyyy", System.Globalization.CultureInfo.CreateSpecificCulture("en-US")));
+                                    lock (Program.locker)
+                                    {
+                                        Program.clientCRCTable_Patch.Datas[dirName.ToLower()][fileName.ToLower()] = new CRCData(dirName.ToLower(), fileName.ToLower(), 0, 0, new DateTime().ToString("ddd MMM dd HH:mm:ss yyyy", System.Globalization.CultureInfo.CreateSpecificCulture("en-US")));
+                                    }
                                     connectors[parameter.ThreadNum].Download(parameter.Type, parameter.ServerIPs[ipNumber], size, dirName, fileName, parameter.LocalRoot, 0, crc);
                                     break;
                                 case DownloadType.PackageSourceDownload:
@@ -379,8 +386,12 @@ namespace DoPatch.Tools
                                     // passed to the connector. ThreadDownloadUpdate and
                                     // ThreadDownloadDone keep this record current through SetCRC
                                     // as bytes arrive.
-                                    var regCRC = Program.clientCRCTable_Source.Datas[dirName.ToLower()][fileName.ToLower()].CRC;
-                                    Program.clientCRCTable_Source.Datas[dirName.ToLower()][fileName.ToLower()] = new CRCData(dirName.ToLower(), fileName.ToLower(), 0, 0, new DateTime().ToString("ddd MMM dd HH:mm:ss yyyy", System.Globalization.CultureInfo.CreateSpecificCulture("en-US")));
+                                    uint regCRC;
+                                    lock (Program.locker)
+                                    {
+                                        regCRC = Program.clientCRCTable_Source.Datas[dirName.ToLower()][fileName.ToLower()].CRC;
+                                        Program.clientCRCTable_Source.Datas[dirName.ToLower()][fileName.ToLower()] = new CRCData(dirName.ToLower(), fileName.ToLower(), 0, 0, new DateTime().ToString("ddd MMM dd HH:mm:ss yyyy", System.Globalization.CultureInfo.CreateSpecificCulture("en-US")));
+                                    }
                                     connectors[parameter.ThreadNum].Download(parameter.Type, parameter.ServerIPs[ipNumber], size, dirName, fileName, parameter.LocalRoot, regCRC, crc);
                                     break;
                             }

@@ -151,7 +151,7 @@ namespace DoPatch.Tools
                 throw e;
             }
 
-            return totalFreeSize;
+            return availableFreeSize;
         }
 
         /// <summary>
@@ -322,11 +322,17 @@ namespace DoPatch.Tools
             List<string> driverNames = new List<string>();
             try
             {
-                ManagementObjectSearcher searcher =
-                    new ManagementObjectSearcher("Select * from Win32_VideoController");
-                foreach (ManagementObject wmi in searcher.Get())
+                using (ManagementObjectSearcher searcher =
+                    new ManagementObjectSearcher("Select * from Win32_VideoController"))
+                using (ManagementObjectCollection results = searcher.Get())
                 {
-                    driverNames.Add(wmi["Description"].ToString());
+                    foreach (ManagementObject wmi in results)
+                    {
+                        using (wmi)
+                        {
+                            driverNames.Add(wmi["Description"].ToString());
+                        }
+                    }
                 }
             }
             catch

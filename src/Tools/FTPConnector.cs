@@ -425,6 +425,9 @@ namespace DoPatch.Tools
         public void Downloads(DownloadType nowDownloadType, string ftpServerIP, int ftpPort, string ftpUserID, string ftpPassword,
                              long fileSize, string fileDir, string fileName, string localRoot, uint crc = 0, uint fileCrc = 0)
         {
+            //修改取消下載旗標為false
+            cts = new CancellationTokenSource();
+
             watch.Reset();
             watch.Start();
 
@@ -481,7 +484,7 @@ namespace DoPatch.Tools
                             System.IO.Directory.CreateDirectory(localPath);
                         }
                         //取得本地端檔案路徑
-                        if (fileName == Program.config.PatchProgram)
+                        if (fileName.ToLower() == Program.config.PatchProgram.ToLower())
                         {
                             localFilePath = PathTool.PathCombine(localPath, Program.config.TmpPatchProgram);
                         }
@@ -695,7 +698,7 @@ namespace DoPatch.Tools
                     break;
                 case DownloadType.PackageSourceDownload:
                     //取得ftp資料夾路徑
-                    ftpFilePath = PathTool.PathCombine(fileDir, fileName);
+                    ftpFilePath = PathTool.PathCombine("\\Data", fileDir, fileName);
                     break;
                 case DownloadType.PatchDownload:
                 case DownloadType.UnityDownload:

@@ -309,20 +309,24 @@ namespace DoPatch.Tools {
                                     // The client CRC entry is set to size 0 and a minimum date
                                     // before the download. If the download is interrupted, the
                                     // file still counts as not up to date. ThreadDownloadDone
-                                    // replaces the entry on success.
-                                    Program.clientCRCTable.Datas[dir.ToLower()][file.ToLower()] = new CRCData(dir.ToLower(), file.ToLower(), 0L, 0, DateTime.MinValue.ToString("ddd MMM dd HH:mm:ss yyyy", System.Globalization.CultureInfo.CreateSpecificCulture("en-US")));
+                                    // replaces the entry on success. The tables are written under
+                                    // the lock that the callbacks take.
+                                    lock (Program.locker) { Program.clientCRCTable.Datas[dir.ToLower()][file.ToLower()] = new CRCData(dir.ToLower(), file.ToLower(), 0L, 0, DateTime.MinValue.ToString("ddd MMM dd HH:mm:ss yyyy", System.Globalization.CultureInfo.CreateSpecificCulture("en-US"))); }
                                     connectors[downloadParameter.ThreadNum].Downloads(downloadParameter.Type, downloadParameter.ServerIPs[ipNumber], downloadParameter.ServerPorts[ipNumber], downloadParameter.UserID, downloadParameter.Password, size, dir, file, downloadParameter.LocalRoot, 0, crc);
                                     break;
                                 case DownloadType.PatchDownload:
-                                    Program.clientCRCTable_Patch.Datas[dir.ToLower()][file.ToLower()] = new CRCData(dir.ToLower(), file.ToLower(), 0, 0, DateTime.MinValue.ToString("ddd MMM dd HH:mm:ss yyyy", System.Globalization.CultureInfo.CreateSpecificCulture("en-US")));
+                                    lock (Program.locker) { Program.clientCRCTable_Patch.Datas[dir.ToLower()][file.ToLower()] = new CRCData(dir.ToLower(), file.ToLower(), 0, 0, DateTime.MinValue.ToString("ddd MMM dd HH:mm:ss yyyy", System.Globalization.CultureInfo.CreateSpecificCulture("en-US"))); }
                                     connectors[downloadParameter.ThreadNum].Downloads(downloadParameter.Type, downloadParameter.ServerIPs[ipNumber], downloadParameter.ServerPorts[ipNumber], downloadParameter.UserID, downloadParameter.Password,
                                                                                                                     size, dir, file, downloadParameter.LocalRoot, 0, crc);
                                     break;
                                 case DownloadType.PackageSourceDownload:
                                     // The expected CRC must be read before the entry is reset on
                                     // the next line.
-                                    UInt32 correctCRC = Program.clientCRCTable_Source.Datas[dir.ToLower()][file.ToLower()].CRC;
-                                    Program.clientCRCTable_Source.Datas[dir.ToLower()][file.ToLower()] = new CRCData(dir.ToLower(), file.ToLower(), 0, 0, DateTime.MinValue.ToString("ddd MMM dd HH:mm:ss yyyy", System.Globalization.CultureInfo.CreateSpecificCulture("en-US")));
+                                    UInt32 correctCRC;
+                                    lock (Program.locker) {
+                                        correctCRC = Program.clientCRCTable_Source.Datas[dir.ToLower()][file.ToLower()].CRC;
+                                        Program.clientCRCTable_Source.Datas[dir.ToLower()][file.ToLower()] = new CRCData(dir.ToLower(), file.ToLower(), 0, 0, DateTime.MinValue.ToString("ddd MMM dd HH:mm:ss yyyy", System.Globalization.CultureInfo.CreateSpecificCulture("en-US")));
+                                    }
                                     connectors[downloadParameter.ThreadNum].Downloads(downloadParameter.Type, downloadParameter.ServerIPs[ipNumber], downloadParameter.ServerPorts[ipNumber], downloadParameter.UserID, downloadParameter.Password,
                                                                                                                      size, dir, file, downloadParameter.LocalRoot, correctCRC, crc);
                                     break;

@@ -429,9 +429,13 @@ namespace DoPatch.Tools
             sw.Start();
 
             byte[] ReadBytes = new byte[inputStreamForDecode.Length];
-            inputStreamForDecode.Read(ReadBytes, 0, ReadBytes.Length);
             //seek to the star position
             inputStreamForDecode.Seek(0, SeekOrigin.Begin);
+            int readCount = 0, nowRead;
+            while (readCount < ReadBytes.Length && (nowRead = inputStreamForDecode.Read(ReadBytes, readCount, ReadBytes.Length - readCount)) > 0)
+            {
+                readCount += nowRead;
+            }
 
             List<byte> WriteBytes;
             bool result = Decode(ReadBytes, out WriteBytes);
@@ -459,7 +463,7 @@ namespace DoPatch.Tools
 
             // デコードファイルサイスの抽出
             WriteBytes = new List<byte>();
-            if (ReadBytes[0] == 0x05 && ReadBytes[1] == 0x16)
+            if (ReadBytes.Length >= init_position && ReadBytes[0] == 0x05 && ReadBytes[1] == 0x16)
             {
                 byte[] batc = new byte[4];
                 for (int i = 0; i < batc.Length; i++)

@@ -80,8 +80,8 @@ namespace DoPatch.Tools
                 // 選取字串
                 int startIndex = pathStartIndex;
                 // Length of the kept text, not an end index: "./ab/" as last part gives
-                // Substring(2, 2), which is "ab".
-                int endIndex = pathArray[i].Length - startIndex - (IsEndPath ? 1 : 0);
+                // Substring(2, 2), which is "ab"; a lone "/" or "./" gives none.
+                int endIndex = Math.Max(0, pathArray[i].Length - startIndex - (IsEndPath ? 1 : 0));
                 string pathString = pathArray[i].Substring(startIndex, endIndex) + (endPathIfNeedAdd ? "/" : string.Empty);
 
                 // 轉換中文字
@@ -230,7 +230,7 @@ namespace DoPatch.Tools
 
                 // 選取字串
                 int startIndex = havePahtStart ? 1 : 0;
-                int endIndex = pathArray[i].Length - startIndex - (IsEndPathArr ? 1 : 0);
+                int endIndex = Math.Max(0, pathArray[i].Length - startIndex - (IsEndPathArr ? 1 : 0));
                 string pathString = pathArray[i].Substring(startIndex, endIndex) + (endPathIfNeedAdd ? "\\" : string.Empty);
 
                 resultPath.Append(pathString);

@@ -55,7 +55,13 @@ namespace DoPatch.Tools
 
             for (int i = 0; i < tokens.Length; i++)
             {
-                procKey = SafeOpenRegedit(procKey,tokens[i]);
+                RegistryKey subKey = SafeOpenRegedit(procKey,tokens[i]);
+                // Each handle opened on the way is closed once its subkey is open.
+                if (procKey != headKey)
+                {
+                    procKey.Close();
+                }
+                procKey = subKey;
             }
             try
             {
@@ -64,6 +70,13 @@ namespace DoPatch.Tools
             }
             catch
             { 
+            }
+            finally
+            {
+                if (procKey != headKey)
+                {
+                    procKey.Close();
+                }
             }
             return success;
         }
@@ -76,13 +89,20 @@ namespace DoPatch.Tools
 
             RegistryKey procKey = headKey;
 
-            for (int i = 0; i < tokens.Length; i++)
-            {
-                procKey = SafeOpenRegedit(procKey,tokens[i]);
-            }
             try
             {
-                Value = procKey.GetValue(Key,"_NotFind");
+                // Reading opens each key read-only and creates none; a missing key reads as not
+                // found.
+                for (int i = 0; i < tokens.Length && procKey != null; i++)
+                {
+                    RegistryKey subKey = procKey.OpenSubKey(tokens[i]);
+                    if (procKey != headKey)
+                    {
+                        procKey.Close();
+                    }
+                    procKey = subKey;
+                }
+                Value = procKey == null ? "_NotFind" : procKey.GetValue(Key,"_NotFind");
                 if (Value is string && (string)Value == "_NotFind")
                 {
                     success = false;
@@ -93,6 +113,13 @@ namespace DoPatch.Tools
             }
             catch
             { 
+            }
+            finally
+            {
+                if (procKey != null && procKey != headKey)
+                {
+                    procKey.Close();
+                }
             }
             
             return success;

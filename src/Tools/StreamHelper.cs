@@ -127,7 +127,7 @@ namespace DoPatch.Tools
             string text = string.Empty;
             try
             {
-                using (Stream fs = new FileStream(path, FileMode.Open))
+                using (Stream fs = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
                     using (StreamReader reader = new StreamReader(fs, encoding))
                     {

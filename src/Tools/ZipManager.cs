@@ -125,9 +125,9 @@ namespace DoPatch.Tools
                 try
                 {
                     ZipFile curZip = ZipFile.Read(path);
-                    // totalProgress counts entries, not archives, because nowProgress goes up once
-                    // per extracted entry, plus once more per finished archive.
-                    totalProgress += curZip.Count;
+                    // totalProgress counts entries plus one per archive, because nowProgress goes
+                    // up once per extracted entry, plus once more per finished archive.
+                    totalProgress += curZip.Count + 1;
 
                     foreach (var curEntry in curZip)
                     {
@@ -135,6 +135,8 @@ namespace DoPatch.Tools
                         // expanded output, not the download size.
                         zipFileSize.Add(curEntry.UncompressedSize);
                     }
+                    // Closed before the workers open the same file to extract it.
+                    curZip.Dispose();
                 }
                 catch (Exception excp)
                 {

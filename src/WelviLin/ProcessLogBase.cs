@@ -85,6 +85,11 @@ namespace WelviLin
         private Timer UpdateTimer;
         private volatile bool isSending;
         private HttpWebRequest request;
+        /// <summary>
+        /// Guards isSending, request and the queues between the UI, the timer and the response
+        /// callbacks.
+        /// </summary>
+        private readonly object sendLock = new object();
 
         /// <summary>
         /// The timer starts here, but Update does nothing until Init sets isInit.
@@ -163,7 +168,10 @@ namespace WelviLin
             }
 
             var addEvent = logClass.GetEventKeyValue(DateTime.Now.ToString(dateFormat), value);
-            eventLogQueue.Enqueue(addEvent);
+            lock (sendLock)
+            {
+                eventLogQueue.Enqueue(addEvent);
+            }
             if (!isSending)
             {
                 SendRequest();
@@ -176,7 +184,15 @@ namespace WelviLin
         /// </summary>
         private void SendRequest()
         {
-            isSending = true;
+            // Only one send runs at a time, whether the timer, SendLog or a callback starts it.
+            lock (sendLock)
+            {
+                if (isSending)
+                {
+                    return;
+                }
+                isSending = true;
+            }
 
             if (string.IsNullOrEmpty(logAddress))
             {
@@ -254,21 +270,47 @@ namespace WelviLin
                     // runs, which decides which queue gets dequeued.
                     request.BeginGetResponse(asynchronousResult =>
                     {
-                        request.EndGetResponse(asynchronousResult).Close();
-                        switch (queueType)
+                        HttpWebRequest sentRequest = (HttpWebRequest)asynchronousResult.AsyncState;
+                        bool answered = false;
+                        try
                         {
-                            case LogQueueType.Last:
-                                lastEventLogQueue.Dequeue();
-                                break;
-                            case LogQueueType.Normal:
-                                eventLogQueue.Dequeue();
-                                break;
+                            sentRequest.EndGetResponse(asynchronousResult).Close();
+                            answered = true;
                         }
-                        request = null;
-                        OnSendSuccess();
-                        // The next entry is sent only once this one is answered, so no entry is
-                        // sent twice and none is dequeued twice.
-                        SendRequest();
+                        catch (Exception e)
+                        {
+                            // An error status, a timeout or an abort leaves the entry queued.
+                            OnSendFail(e);
+                        }
+                        lock (sendLock)
+                        {
+                            // A request that SendLogUntilDone aborted is no longer this send's.
+                            if (sentRequest != request)
+                            {
+                                return;
+                            }
+                            if (answered)
+                            {
+                                switch (queueType)
+                                {
+                                    case LogQueueType.Last:
+                                        lastEventLogQueue.Dequeue();
+                                        break;
+                                    case LogQueueType.Normal:
+                                        eventLogQueue.Dequeue();
+                                        break;
+                                }
+                            }
+                            request = null;
+                            isSending = false;
+                        }
+                        if (answered)
+                        {
+                            OnSendSuccess();
+                            // The next entry is sent only once this one is answered, so no entry
+                            // is sent twice and none is dequeued twice.
+                            SendRequest();
+                        }
                     }, request);
                     return;
                 }
@@ -410,10 +452,15 @@ namespace WelviLin
             }
 
             var addEvent = logClass.GetEventKeyValue(DateTime.Now.ToString(dateFormat), value);
-            eventLogQueue.Enqueue(addEvent);
-            if (isSending && request != null)
+            lock (sendLock)
             {
-                request.Abort();
+                eventLogQueue.Enqueue(addEvent);
+                if (isSending && request != null)
+                {
+                    request.Abort();
+                }
+                // The aborted request's late answer then dequeues nothing.
+                request = null;
             }
             SendRequestUntilDone();
             SaveRecordLog();

@@ -58,6 +58,15 @@ namespace DoPatch.Tests
                 Assert.True(Patcher.Until(() => StartEvents > startEvents, 10));
                 Assert.Contains("MainForm", Windows);
             }
+            using (var patcher = new Patcher())
+            {
+                // The patch server answers a posted event with an error status: the event stays
+                // queued and the patcher runs on.
+                File.WriteAllText(patcher["Refused.csv"], File.ReadAllText(Path.Combine(TestPaths.Source, "Config.csv")).Replace("http://127.0.0.1:18090/trace", "http://127.0.0.1:18080/trace"));
+                patcher.Start("step", "Refused.csv");
+                patcher.WaitLog("SendLog Fail: The remote server returned an error");
+                patcher.WaitPatched();
+            }
         }
 
         [Fact]

@@ -103,6 +103,11 @@ namespace DoPatch.Tests
             Assert.True(encoded.Count < text.Length);
             Assert.True(LZSS.Instance.Decode(encoded.ToArray(), out decoded));
             Assert.Equal(text, decoded);
+            var stream = new MemoryStream(encoded.ToArray());
+            stream.Seek(0, SeekOrigin.End);
+            Stream fromStream;
+            Assert.True(LZSS.Instance.DecodeToStream(stream, out fromStream));
+            Assert.Equal(text, ((MemoryStream)fromStream).ToArray());
             encoded.RemoveAt(encoded.Count - 1);
             Assert.False(LZSS.Instance.Decode(encoded.ToArray(), out decoded));
             Assert.False(LZSS.Instance.Decode(new byte[] { 1, 2, 3, 4, 5, 6, 7 }, out decoded));
@@ -114,10 +119,21 @@ namespace DoPatch.Tests
             Assert.Equal("http://127.0.0.1:18080/Data/unity/wedo.exe", PathTool.URLCombine("http://127.0.0.1:18080/", @"\Data", @"\unity", "wedo.exe"));
             Assert.Equal("http://127.0.0.1:18080/Data/DO.exe", PathTool.URLCombine("http://127.0.0.1:18080/", @"\Data", "", "DO.exe"));
             Assert.Equal("http://h/Data/%b9C.txt", PathTool.URLCombine("http://h/", @"\Data", "\u904a.txt"));
+            Assert.Equal("http://h/", PathTool.URLCombine("http://h/", "./"));
+            Assert.Equal(".\\", PathTool.PathCombine(".\\", "\\"));
             Assert.Equal(".\\", PathTool.PathCombine(".\\", ""));
             Assert.Equal(".\\unity\\wedo.exe", PathTool.PathCombine(PathTool.PathCombine(".\\", "\\unity"), "wedo.exe"));
             Assert.Equal("unity\\guid.sav", PathTool.PathCombine("\\unity", "guid.sav"));
             Assert.Equal("DO.exe", PathTool.PathCombine("", "DO.exe"));
+        }
+
+        [Fact]
+        public void ReadingAMissingRegistryValueCreatesNoKey()
+        {
+            string path = "Software\\DoPatchTests\\" + System.Guid.NewGuid().ToString("N");
+            object value;
+            Assert.False(RegistTool.GetValue(Microsoft.Win32.Registry.CurrentUser, path, "WindowIdx", out value));
+            Assert.Null(Microsoft.Win32.Registry.CurrentUser.OpenSubKey(path));
         }
     }
 }
