@@ -262,7 +262,7 @@ namespace DoPatch.Tools
 
                                 //通知目前執行緒下載狀況
                                 threadInfo.UpdateInfo(nowDownloadType, nowFileSize, totalFileSize, fileDir, fileName,
-                                                     fileNowCrc, MainForm.PatchState.DownloadOver, "下載" + localFilePath + "中");
+                                                     fileNowCrc, MainForm.PatchState.Downloading, "下載" + localFilePath + "中");
                                 if (evt_Update != null)
                                 {
                                     evt_Update(threadInfo);
@@ -587,7 +587,7 @@ namespace DoPatch.Tools
 
                             //通知目前執行緒下載狀況
                             threadInfo.UpdateInfo(nowDownloadType, nowFileSize, totalFileSize, fileDir, fileName,
-                                                 fileNowCrc, MainForm.PatchState.DownloadOver, "下載" + localFilePath + "中");
+                                                 fileNowCrc, MainForm.PatchState.Downloading, "下載" + localFilePath + "中");
                             if (evt_Update != null)
                             {
                                 evt_Update(threadInfo);

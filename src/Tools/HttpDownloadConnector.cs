@@ -238,7 +238,7 @@ namespace DoPatch.Tools
                             threadInfo.UpdateInfo(
                                 nowDownloadType, tmpSize,
                                 totalSize, fileDir, fileName, localCrc,
-                                MainForm.PatchState.DownloadOver,
+                                MainForm.PatchState.Downloading,
                                 "下載" + localFilePath + "中");
 
                             if (this.evt_Update != null)
