@@ -32,7 +32,7 @@ namespace DoPatch {
         private ZipManagerInfo zipInfo;
         private FileSizeData totalDownload = new FileSizeData();
         private FileSizeData nowDownload = new FileSizeData();
-        private PatchState nowSate = PatchState.None;
+        private PatchState nowState = PatchState.None;
         private DelTable delTable;
         bool newPatch = false;
         bool newConfig = false;
@@ -97,7 +97,7 @@ namespace DoPatch {
 
         private void InitFormParameter() {
             UserInfo.evt_MessageOK += MessageOK;
-            UserInfo.evt_MessageYseNo += MessageYesNO;
+            UserInfo.evt_MessageYesNo += MessageYesNo;
             lab_DownloadStates = new Label[]{
                 lab_DownloadState_1,
                 lab_DownloadState_2,
@@ -147,7 +147,7 @@ namespace DoPatch {
 
 
         private void UpdateUI(object sender, EventArgs myEventArgs) {
-            switch (nowSate) {
+            switch (nowState) {
                 case PatchState.Cancel:
                     UpdateCancelUI();
                     break;
@@ -199,19 +199,19 @@ namespace DoPatch {
         /// ---------------------------UpdataInfo---------------------------
         /// </summary>
         private void UpdateCancelInfo() {
-            nowSate = PatchState.Cancel;
+            nowState = PatchState.Cancel;
         }
         private void UpdateDownloadInfo(object obj) {
             lock (Program.locker) {
                 downloadInfo = obj as DownloadManagerInfo;
-                nowSate = downloadInfo.MainInfo.NowState;
+                nowState = downloadInfo.MainInfo.NowState;
             }
 
         }
         private void UpdateDownloadInfoOver(object obj, Action callback) {
             lock (Program.locker) {
                 downloadInfo = obj as DownloadManagerInfo;
-                nowSate = downloadInfo.MainInfo.NowState;
+                nowState = downloadInfo.MainInfo.NowState;
             }
 
             if (callback != null) {
@@ -222,7 +222,7 @@ namespace DoPatch {
         private void UpdateDownloadInfoError(object obj, Action<string, bool> callback, string msg, bool retry) {
             lock (Program.locker) {
                 downloadInfo = obj as DownloadManagerInfo;
-                nowSate = downloadInfo.MainInfo.NowState;
+                nowState = downloadInfo.MainInfo.NowState;
             }
 
             if (callback != null) {
@@ -232,14 +232,14 @@ namespace DoPatch {
         private void UpdateCheckInfo(object obj) {
             lock (Program.locker) {
                 checkInfo = obj as CheckManagerInfo;
-                nowSate = checkInfo.MainInfo.NowState;
+                nowState = checkInfo.MainInfo.NowState;
             }
 
         }
         private void UpdateCheckInfoOver(object obj, Action callback) {
             lock (Program.locker) {
                 checkInfo = obj as CheckManagerInfo;
-                nowSate = checkInfo.MainInfo.NowState;
+                nowState = checkInfo.MainInfo.NowState;
             }
 
             if (callback != null) {
@@ -250,7 +250,7 @@ namespace DoPatch {
         private void UpdateCheckInfoError(object obj, Action<string> callback, string msg) {
             lock (Program.locker) {
                 checkInfo = obj as CheckManagerInfo;
-                nowSate = checkInfo.MainInfo.NowState;
+                nowState = checkInfo.MainInfo.NowState;
             }
 
             if (callback != null) {
@@ -260,14 +260,14 @@ namespace DoPatch {
         private void UpdateCreateCRCTxtInfo(object obj) {
             lock (Program.locker) {
                 createInfo = obj as CreateCRCTxtInfo;
-                nowSate = createInfo.NowState;
+                nowState = createInfo.NowState;
             }
 
         }
         private void UpdateCreateCRCTxtInfoOver(object obj, Action callback) {
             lock (Program.locker) {
                 createInfo = obj as CreateCRCTxtInfo;
-                nowSate = createInfo.NowState;
+                nowState = createInfo.NowState;
             }
 
             if (callback != null) {
@@ -278,7 +278,7 @@ namespace DoPatch {
         private void UpdateCreateCRCTxtInfoError(object obj, Action<string> callback, string msg) {
             lock (Program.locker) {
                 createInfo = obj as CreateCRCTxtInfo;
-                nowSate = createInfo.NowState;
+                nowState = createInfo.NowState;
             }
 
             if (callback != null) {
@@ -288,14 +288,14 @@ namespace DoPatch {
         private void UpdateZipExtractInfo(object obj) {
             lock (Program.locker) {
                 zipInfo = obj as ZipManagerInfo;
-                nowSate = zipInfo.MainInfo.NowState;
+                nowState = zipInfo.MainInfo.NowState;
             }
 
         }
         private void UpdateZipExtractInfoOver(object obj, Action callback) {
             lock (Program.locker) {
                 zipInfo = obj as ZipManagerInfo;
-                nowSate = zipInfo.MainInfo.NowState;
+                nowState = zipInfo.MainInfo.NowState;
             }
 
             if (callback != null) {
@@ -307,7 +307,7 @@ namespace DoPatch {
         private void UpdateZipExtractInfoError(object obj, Action<string> callback, string msg) {
             lock (Program.locker) {
                 zipInfo = obj as ZipManagerInfo;
-                nowSate = zipInfo.MainInfo.NowState;
+                nowState = zipInfo.MainInfo.NowState;
             }
 
             if (callback != null) {
@@ -320,13 +320,12 @@ namespace DoPatch {
         private void UpdateCancelUI() {
             lock (Program.locker) {
                 SetBarState(DPbar_DownloadAll, BarState.Warning);
-                string stateAll;
-                stateAll = "正在中斷流程中，請稍候... ";
+                string stateAll = "正在中斷流程中，請稍候... ";
                 lab_DownloadStateAll.Text = stateAll;
 
                 TimeSpan ts = downloadInfo.MainInfo.Watch.Elapsed;
-                string TaleTime = String.Format("{0:00}:{1:00}:{2:00}", ts.Hours, ts.Minutes, ts.Seconds);
-                lab_TakeTimeAll.Text = TaleTime;
+                string takeTime = String.Format("{0:00}:{1:00}:{2:00}", ts.Hours, ts.Minutes, ts.Seconds);
+                lab_TakeTimeAll.Text = takeTime;
             }
 
         }
@@ -373,10 +372,10 @@ namespace DoPatch {
                 lab_DownloadStateAll.Text = stateAll;
 
                 TimeSpan ts = downloadInfo.MainInfo.Watch.Elapsed;
-                string TaleTime = String.Format("{0:00}:{1:00}:{2:00}", ts.Hours, ts.Minutes, ts.Seconds);
-                lab_TakeTimeAll.Text = TaleTime;
+                string takeTime = String.Format("{0:00}:{1:00}:{2:00}", ts.Hours, ts.Minutes, ts.Seconds);
+                lab_TakeTimeAll.Text = takeTime;
 
-                for (int i = 0; i < DownloadManager.Instance.ThreadNum && i < 4; i++) {
+                for (int i = 0; i < DownloadManager.Instance.ThreadNum && i < bar_Downloads.Length; i++) {
                     bar_Downloads[i].Maximum = 100;
                     int value_child = FileSizeData.PercentValue(downloadInfo.ChildInfoes[i].NowSize, downloadInfo.ChildInfoes[i].FileSize, bar_Downloads[i].Maximum);
                     if (value_child <= bar_Downloads[i].Maximum)
@@ -388,8 +387,8 @@ namespace DoPatch {
                     lab_DownloadStates[i].Text = stateChildI;
 
                     TimeSpan ts_child = downloadInfo.ChildInfoes[i].Watch.Elapsed;
-                    string TaleTimeChildI = String.Format("{0:00}:{1:00}:{2:00}", ts_child.Hours, ts_child.Minutes, ts_child.Seconds);
-                    lab_TakeTimes[i].Text = TaleTimeChildI;
+                    string takeTimeChildI = String.Format("{0:00}:{1:00}:{2:00}", ts_child.Hours, ts_child.Minutes, ts_child.Seconds);
+                    lab_TakeTimes[i].Text = takeTimeChildI;
 
                 }
             }
@@ -403,18 +402,18 @@ namespace DoPatch {
                 lab_DownloadStateAll.Text = stateAll;
 
                 TimeSpan ts = downloadInfo.MainInfo.Watch.Elapsed;
-                string TaleTime = String.Format("{0:00}:{1:00}:{2:00}", ts.Hours, ts.Minutes, ts.Seconds);
-                lab_TakeTimeAll.Text = TaleTime;
+                string takeTime = String.Format("{0:00}:{1:00}:{2:00}", ts.Hours, ts.Minutes, ts.Seconds);
+                lab_TakeTimeAll.Text = takeTime;
 
-                for (int i = 0; i < DownloadManager.Instance.ThreadNum && i < 4; i++) {
+                for (int i = 0; i < DownloadManager.Instance.ThreadNum && i < bar_Downloads.Length; i++) {
                     bar_Downloads[i].Maximum = 100;
                     bar_Downloads[i].Value = 100;
                     string stateChildI = downloadInfo.ChildInfoes[i].Message;
                     lab_DownloadStates[i].Text = stateChildI;
 
                     TimeSpan ts_child = downloadInfo.ChildInfoes[i].Watch.Elapsed;
-                    string TaleTimeChildI = String.Format("{0:00}:{1:00}:{2:00}", ts_child.Hours, ts_child.Minutes, ts_child.Seconds);
-                    lab_TakeTimes[i].Text = TaleTimeChildI;
+                    string takeTimeChildI = String.Format("{0:00}:{1:00}:{2:00}", ts_child.Hours, ts_child.Minutes, ts_child.Seconds);
+                    lab_TakeTimes[i].Text = takeTimeChildI;
                 }
             }
         }
@@ -438,18 +437,18 @@ namespace DoPatch {
                 lab_DownloadStateAll.Text = stateAll;
 
                 TimeSpan ts = downloadInfo.MainInfo.Watch.Elapsed;
-                string TaleTime = String.Format("{0:00}:{1:00}:{2:00}", ts.Hours, ts.Minutes, ts.Seconds);
-                lab_TakeTimeAll.Text = TaleTime;
+                string takeTime = String.Format("{0:00}:{1:00}:{2:00}", ts.Hours, ts.Minutes, ts.Seconds);
+                lab_TakeTimeAll.Text = takeTime;
 
-                for (int i = 0; i < DownloadManager.Instance.ThreadNum && i < 4; i++) {
+                for (int i = 0; i < DownloadManager.Instance.ThreadNum && i < bar_Downloads.Length; i++) {
                     bar_Downloads[i].Maximum = 100;
                     bar_Downloads[i].Value = 0;
                     string stateChildI = downloadInfo.ChildInfoes[i].Message;
                     lab_DownloadStates[i].Text = stateChildI;
 
                     TimeSpan ts_child = downloadInfo.ChildInfoes[i].Watch.Elapsed;
-                    string TaleTimeChildI = String.Format("{0:00}:{1:00}:{2:00}", ts_child.Hours, ts_child.Minutes, ts_child.Seconds);
-                    lab_TakeTimes[i].Text = TaleTimeChildI;
+                    string takeTimeChildI = String.Format("{0:00}:{1:00}:{2:00}", ts_child.Hours, ts_child.Minutes, ts_child.Seconds);
+                    lab_TakeTimes[i].Text = takeTimeChildI;
 
                 }
             }
@@ -469,10 +468,10 @@ namespace DoPatch {
             lab_DownloadStateAll.Text = stateAll;
 
             TimeSpan ts = checkInfo.MainInfo.Watch.Elapsed;
-            string TaleTime = String.Format("{0:00}:{1:00}:{2:00}", ts.Hours, ts.Minutes, ts.Seconds);
-            lab_TakeTimeAll.Text = TaleTime;
+            string takeTime = String.Format("{0:00}:{1:00}:{2:00}", ts.Hours, ts.Minutes, ts.Seconds);
+            lab_TakeTimeAll.Text = takeTime;
 
-            for (int i = 0; i < 4; i++) {
+            for (int i = 0; i < CheckCRCManager.ThreadNum; i++) {
                 bar_Downloads[i].Maximum = 100;
                 int valueChildI = 0;
                 if (checkInfo.ChildInfoes[i].AllProgress != 0)
@@ -486,8 +485,8 @@ namespace DoPatch {
                 lab_DownloadStates[i].Text = stateChildI;
 
                 TimeSpan ts_child = checkInfo.ChildInfoes[i].Watch.Elapsed;
-                string TaleTimeChildI = String.Format("{0:00}:{1:00}:{2:00}", ts_child.Hours, ts_child.Minutes, ts_child.Seconds);
-                lab_TakeTimes[i].Text = TaleTimeChildI;
+                string takeTimeChildI = String.Format("{0:00}:{1:00}:{2:00}", ts_child.Hours, ts_child.Minutes, ts_child.Seconds);
+                lab_TakeTimes[i].Text = takeTimeChildI;
 
             }
         }
@@ -500,18 +499,18 @@ namespace DoPatch {
             lab_DownloadStateAll.Text = stateAll;
 
             TimeSpan ts = checkInfo.MainInfo.Watch.Elapsed;
-            string TaleTime = String.Format("{0:00}:{1:00}:{2:00}", ts.Hours, ts.Minutes, ts.Seconds);
-            lab_TakeTimeAll.Text = TaleTime;
+            string takeTime = String.Format("{0:00}:{1:00}:{2:00}", ts.Hours, ts.Minutes, ts.Seconds);
+            lab_TakeTimeAll.Text = takeTime;
 
-            for (int i = 0; i < 4; i++) {
+            for (int i = 0; i < CheckCRCManager.ThreadNum; i++) {
                 bar_Downloads[i].Maximum = 100;
                 bar_Downloads[i].Value = 100;
                 string stateChildI = checkInfo.ChildInfoes[i].Message;
                 lab_DownloadStates[i].Text = stateChildI;
 
                 TimeSpan ts_child = checkInfo.ChildInfoes[i].Watch.Elapsed;
-                string TaleTimeChildI = String.Format("{0:00}:{1:00}:{2:00}", ts_child.Hours, ts_child.Minutes, ts_child.Seconds);
-                lab_TakeTimes[i].Text = TaleTimeChildI;
+                string takeTimeChildI = String.Format("{0:00}:{1:00}:{2:00}", ts_child.Hours, ts_child.Minutes, ts_child.Seconds);
+                lab_TakeTimes[i].Text = takeTimeChildI;
             }
         }
         private void UpdateCheckErrorUI() {
@@ -523,18 +522,18 @@ namespace DoPatch {
             lab_DownloadStateAll.Text = stateAll;
 
             TimeSpan ts = checkInfo.MainInfo.Watch.Elapsed;
-            string TaleTime = String.Format("{0:00}:{1:00}:{2:00}", ts.Hours, ts.Minutes, ts.Seconds);
-            lab_TakeTimeAll.Text = TaleTime;
+            string takeTime = String.Format("{0:00}:{1:00}:{2:00}", ts.Hours, ts.Minutes, ts.Seconds);
+            lab_TakeTimeAll.Text = takeTime;
 
-            for (int i = 0; i < 4; i++) {
+            for (int i = 0; i < CheckCRCManager.ThreadNum; i++) {
                 bar_Downloads[i].Maximum = 100;
                 bar_Downloads[i].Value = 0;
                 string stateChildI = checkInfo.ChildInfoes[i].Message;
                 lab_DownloadStates[i].Text = stateChildI;
 
                 TimeSpan ts_child = checkInfo.ChildInfoes[i].Watch.Elapsed;
-                string TaleTimeChildI = String.Format("{0:00}:{1:00}:{2:00}", ts_child.Hours, ts_child.Minutes, ts_child.Seconds);
-                lab_TakeTimes[i].Text = TaleTimeChildI;
+                string takeTimeChildI = String.Format("{0:00}:{1:00}:{2:00}", ts_child.Hours, ts_child.Minutes, ts_child.Seconds);
+                lab_TakeTimes[i].Text = takeTimeChildI;
             }
         }
         private void UpdateCreateUI() {
@@ -552,8 +551,8 @@ namespace DoPatch {
             lab_DownloadStateAll.Text = stateAll;
 
             TimeSpan ts = createInfo.Watch.Elapsed;
-            string TaleTime = String.Format("{0:00}:{1:00}:{2:00}", ts.Hours, ts.Minutes, ts.Seconds);
-            lab_TakeTimeAll.Text = TaleTime;
+            string takeTime = String.Format("{0:00}:{1:00}:{2:00}", ts.Hours, ts.Minutes, ts.Seconds);
+            lab_TakeTimeAll.Text = takeTime;
         }
         private void UpdateCreateOverUI() {
             SetBarState(DPbar_DownloadAll, BarState.Normal);
@@ -563,8 +562,8 @@ namespace DoPatch {
             lab_DownloadStateAll.Text = stateAll;
 
             TimeSpan ts = createInfo.Watch.Elapsed;
-            string TaleTime = String.Format("{0:00}:{1:00}:{2:00}", ts.Hours, ts.Minutes, ts.Seconds);
-            lab_TakeTimeAll.Text = TaleTime;
+            string takeTime = String.Format("{0:00}:{1:00}:{2:00}", ts.Hours, ts.Minutes, ts.Seconds);
+            lab_TakeTimeAll.Text = takeTime;
         }
         private void UpdateCreateErrorUI() {
             SetBarState(DPbar_DownloadAll, BarState.Error);
@@ -575,8 +574,8 @@ namespace DoPatch {
             lab_DownloadStateAll.Text = stateAll;
 
             TimeSpan ts = createInfo.Watch.Elapsed;
-            string TaleTime = String.Format("{0:00}:{1:00}:{2:00}", ts.Hours, ts.Minutes, ts.Seconds);
-            lab_TakeTimeAll.Text = TaleTime;
+            string takeTime = String.Format("{0:00}:{1:00}:{2:00}", ts.Hours, ts.Minutes, ts.Seconds);
+            lab_TakeTimeAll.Text = takeTime;
         }
         private void UpdateZipExtractUI() {
             SetBarState(DPbar_DownloadAll, BarState.Normal);
@@ -593,10 +592,10 @@ namespace DoPatch {
             lab_DownloadStateAll.Text = stateAll;
 
             TimeSpan ts = zipInfo.MainInfo.Watch.Elapsed;
-            string TaleTime = String.Format("{0:00}:{1:00}:{2:00}", ts.Hours, ts.Minutes, ts.Seconds);
-            lab_TakeTimeAll.Text = TaleTime;
+            string takeTime = String.Format("{0:00}:{1:00}:{2:00}", ts.Hours, ts.Minutes, ts.Seconds);
+            lab_TakeTimeAll.Text = takeTime;
 
-            for (int i = 0; i < 1; i++) {
+            for (int i = 0; i < ZipManager.ThreadNum; i++) {
                 bar_Downloads[i].Maximum = 100;
                 int valueChildI = 0;
                 if (zipInfo.ChildInfoes[i].AllProgress != 0)
@@ -610,8 +609,8 @@ namespace DoPatch {
                 lab_DownloadStates[i].Text = stateChildI;
 
                 TimeSpan ts_child = zipInfo.ChildInfoes[i].Watch.Elapsed;
-                string TaleTimeChildI = String.Format("{0:00}:{1:00}:{2:00}", ts_child.Hours, ts_child.Minutes, ts_child.Seconds);
-                lab_TakeTimes[i].Text = TaleTimeChildI;
+                string takeTimeChildI = String.Format("{0:00}:{1:00}:{2:00}", ts_child.Hours, ts_child.Minutes, ts_child.Seconds);
+                lab_TakeTimes[i].Text = takeTimeChildI;
             }
         }
         private void UpdateZipExtractOverUI() {
@@ -622,18 +621,18 @@ namespace DoPatch {
             lab_DownloadStateAll.Text = stateAll;
 
             TimeSpan ts = zipInfo.MainInfo.Watch.Elapsed;
-            string TaleTime = String.Format("{0:00}:{1:00}:{2:00}", ts.Hours, ts.Minutes, ts.Seconds);
-            lab_TakeTimeAll.Text = TaleTime;
+            string takeTime = String.Format("{0:00}:{1:00}:{2:00}", ts.Hours, ts.Minutes, ts.Seconds);
+            lab_TakeTimeAll.Text = takeTime;
 
-            for (int i = 0; i < 1; i++) {
+            for (int i = 0; i < ZipManager.ThreadNum; i++) {
                 bar_Downloads[i].Maximum = 100;
                 bar_Downloads[i].Value = 100;
                 string stateChildI = zipInfo.ChildInfoes[i].Message;
                 lab_DownloadStates[i].Text = stateChildI;
 
                 TimeSpan ts_child = zipInfo.ChildInfoes[i].Watch.Elapsed;
-                string TaleTimeChildI = String.Format("{0:00}:{1:00}:{2:00}", ts_child.Hours, ts_child.Minutes, ts_child.Seconds);
-                lab_TakeTimes[i].Text = TaleTimeChildI;
+                string takeTimeChildI = String.Format("{0:00}:{1:00}:{2:00}", ts_child.Hours, ts_child.Minutes, ts_child.Seconds);
+                lab_TakeTimes[i].Text = takeTimeChildI;
             }
 
         }
@@ -646,18 +645,18 @@ namespace DoPatch {
             lab_DownloadStateAll.Text = stateAll;
 
             TimeSpan ts = zipInfo.MainInfo.Watch.Elapsed;
-            string TaleTime = String.Format("{0:00}:{1:00}:{2:00}", ts.Hours, ts.Minutes, ts.Seconds);
-            lab_TakeTimeAll.Text = TaleTime;
+            string takeTime = String.Format("{0:00}:{1:00}:{2:00}", ts.Hours, ts.Minutes, ts.Seconds);
+            lab_TakeTimeAll.Text = takeTime;
 
-            for (int i = 0; i < 1; i++) {
+            for (int i = 0; i < ZipManager.ThreadNum; i++) {
                 bar_Downloads[i].Maximum = 100;
                 bar_Downloads[i].Value = 0;
                 string stateChildI = zipInfo.ChildInfoes[i].Message;
                 lab_DownloadStates[i].Text = stateChildI;
 
                 TimeSpan ts_child = zipInfo.ChildInfoes[i].Watch.Elapsed;
-                string TaleTimeChildI = String.Format("{0:00}:{1:00}:{2:00}", ts_child.Hours, ts_child.Minutes, ts_child.Seconds);
-                lab_TakeTimes[i].Text = TaleTimeChildI;
+                string takeTimeChildI = String.Format("{0:00}:{1:00}:{2:00}", ts_child.Hours, ts_child.Minutes, ts_child.Seconds);
+                lab_TakeTimes[i].Text = takeTimeChildI;
             }
         }
         private void UpdateReadyStartGame() {           
@@ -757,12 +756,12 @@ namespace DoPatch {
                     }
                     catch (Exception e) {
                         PatchDebug.LogWarring("遊戲開啟失敗:" + e.Message);
-                        UserInfo.MessageYseNo("遊戲開啟失敗，是否嘗試檔案修補來修正問題?", "警告", MessageBoxIcon.Error, CheckAll, CancelPatchAndShowForm);
+                        UserInfo.MessageYesNo("遊戲開啟失敗，是否嘗試檔案修補來修正問題?", "警告", MessageBoxIcon.Error, CheckAll, CancelPatchAndShowForm);
                     }
 
                 } else {
 
-                    UserInfo.MessageYseNo("找不到loginserver.csvZ表格，是否嘗試完整更新來修正問題?", "警告", MessageBoxIcon.Error, CheckAll, CancelPatchAndShowForm);
+                    UserInfo.MessageYesNo("找不到loginserver.csvZ表格，是否嘗試完整更新來修正問題?", "警告", MessageBoxIcon.Error, CheckAll, CancelPatchAndShowForm);
                     return;
                 }
             } else if (File.Exists("unity\\wedo.exe")) {
@@ -782,11 +781,11 @@ namespace DoPatch {
                 }
                 catch (Exception e) {
                     PatchDebug.LogWarring("遊戲開啟失敗:" + e.Message);
-                    UserInfo.MessageYseNo("遊戲開啟失敗，是否嘗試檔案修補來修正問題?", "警告", MessageBoxIcon.Error, CheckAll, CancelPatchAndShowForm);
+                    UserInfo.MessageYesNo("遊戲開啟失敗，是否嘗試檔案修補來修正問題?", "警告", MessageBoxIcon.Error, CheckAll, CancelPatchAndShowForm);
                 }
 
             } else {
-                UserInfo.MessageYseNo("找不到遊戲主程式，是否嘗試檔案修補來修正問題?", "警告", MessageBoxIcon.Error, CheckAll, CancelPatchAndShowForm);
+                UserInfo.MessageYesNo("找不到遊戲主程式，是否嘗試檔案修補來修正問題?", "警告", MessageBoxIcon.Error, CheckAll, CancelPatchAndShowForm);
                 return;
             }
         }
@@ -837,7 +836,7 @@ namespace DoPatch {
 
 
 
-        private void MessageYesNO(string message, string caption, MessageBoxIcon icon, Action yesAction = null, Action noAction = null) {
+        private void MessageYesNo(string message, string caption, MessageBoxIcon icon, Action yesAction = null, Action noAction = null) {
 
             DialogResult result = MessageBox.Show(message,
                                      caption,
@@ -857,7 +856,6 @@ namespace DoPatch {
             }
         }
         //---------------------------Patch 流程---------------------------
-        //1
         public void FirstDownload() {
 
             try {
@@ -890,7 +888,6 @@ namespace DoPatch {
                 UserInfo.MessageOK(msg, "警告", MessageBoxIcon.Error, CancelPatchAndShowForm);
             }
         }
-        //2
         public void ComparePatchCRC() {
 
             try {
@@ -906,7 +903,7 @@ namespace DoPatch {
             }
             catch (FileNotFoundException e) {
                 PatchDebug.LogError("ComparePatchCRC失敗:" + e.Message);
-                UserInfo.MessageYseNo("偵測到遺失重要檔案，是否進行檔案修補?", "警告", MessageBoxIcon.Error, CheckAll, CancelPatchAndShowForm);
+                UserInfo.MessageYesNo("偵測到遺失重要檔案，是否進行檔案修補?", "警告", MessageBoxIcon.Error, CheckAll, CancelPatchAndShowForm);
             }
             catch (Exception e) {
                 PatchDebug.LogError("ComparePatchCRC失敗:" + e.Message);
@@ -915,7 +912,7 @@ namespace DoPatch {
         }
         public void ComparePatchCRCError(string msg) {
             PatchDebug.LogError("ComparePatchCRC失敗:" + msg);
-            UserInfo.MessageYseNo(msg, "警告", MessageBoxIcon.Error, ComparePatchCRC, CancelPatchAndShowForm);
+            UserInfo.MessageYesNo(msg, "警告", MessageBoxIcon.Error, ComparePatchCRC, CancelPatchAndShowForm);
         }
         public void ShowForm() {
 
@@ -1029,7 +1026,7 @@ namespace DoPatch {
                         }
                         break;
                     case LoginServer.BoolSelectGroupType.NeedSelectServer:
-                        if (i == Program.selectServer) {
+                        if (i == Program.selectedServer) {
                             SafeChangeControlTool.ChangeSelectComBox(cbBox_LoginServer, item);
                         }
                         break;
@@ -1108,7 +1105,7 @@ namespace DoPatch {
         }
         private void CompareUnityCRCError(string msg) {
             PatchDebug.LogError("CompareUnityCRC失敗:" + msg);
-            UserInfo.MessageYseNo(msg, "警告", MessageBoxIcon.Error, CompareUnityCRC, CancelPatchAndShowForm);
+            UserInfo.MessageYesNo(msg, "警告", MessageBoxIcon.Error, CompareUnityCRC, CancelPatchAndShowForm);
         }
         public void UnityGameFileDownload() {
 
@@ -1168,7 +1165,7 @@ namespace DoPatch {
         private void CompareSourceCRCError(string msg) {
 
             PatchDebug.LogError("PreCompareSourceCRC失敗:" + msg);
-            UserInfo.MessageYseNo(msg, "警告", MessageBoxIcon.Error, CompareSourceCRC, CancelPatchAndShowForm);
+            UserInfo.MessageYesNo(msg, "警告", MessageBoxIcon.Error, CompareSourceCRC, CancelPatchAndShowForm);
         }
         public void SourcePackageDownload() {
 
@@ -1218,8 +1215,8 @@ namespace DoPatch {
                 Hint_Downloading();
             try {
                 List<CRCData> packages = new List<CRCData>();
-                foreach (var lab in Program.serverCRCTable_Source.Datas) {
-                    foreach (var file in lab.Value) {
+                foreach (var dir in Program.serverCRCTable_Source.Datas) {
+                    foreach (var file in dir.Value) {
                         if (File.Exists(PathTool.PathCombine(file.Value.DIR, file.Value.FILE))) {
                             packages.Add(file.Value);
                         }
@@ -1252,9 +1249,9 @@ namespace DoPatch {
                 Hint_Downloading();
             try {
                 PatchDebug.Log("DeletePackage開始");
-                foreach (var lab in Program.serverCRCTable_Source.Datas) {
+                foreach (var dir in Program.serverCRCTable_Source.Datas) {
 
-                    foreach (var file in lab.Value) {
+                    foreach (var file in dir.Value) {
                         string filePath = PathTool.PathCombine(file.Value.DIR, file.Value.FILE);
                         if (IsInGameFolder(filePath) && File.Exists(filePath)) {
                             File.Delete(filePath);
@@ -1292,7 +1289,7 @@ namespace DoPatch {
         }
         private void CompareNormalCRCError(string msg) {
             PatchDebug.LogError("CompareNormalCRC失敗:" + msg);
-            UserInfo.MessageYseNo(msg, "警告", MessageBoxIcon.Error, CompareNormalCRC, CancelPatchAndShowForm);
+            UserInfo.MessageYesNo(msg, "警告", MessageBoxIcon.Error, CompareNormalCRC, CancelPatchAndShowForm);
         }
         public void NormalGameFileDownload() {
             try {
@@ -1359,7 +1356,7 @@ namespace DoPatch {
         }
         private void ReadyStartGame() {
             Hint_ReadyStartGame();
-            nowSate = PatchState.ReadyStartGame;
+            nowState = PatchState.ReadyStartGame;
             patchSuccess = true;
         }
 
@@ -1436,19 +1433,19 @@ namespace DoPatch {
         }
 
         private void Wait(int milliseconds) {
-            System.Windows.Forms.Timer timer1 = new System.Windows.Forms.Timer();
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
             if (milliseconds == 0 || milliseconds < 0) return;
 
-            timer1.Interval = milliseconds;
-            timer1.Enabled = true;
-            timer1.Start();
+            timer.Interval = milliseconds;
+            timer.Enabled = true;
+            timer.Start();
 
-            timer1.Tick += (s, e) => {
-                timer1.Enabled = false;
-                timer1.Stop();
+            timer.Tick += (s, e) => {
+                timer.Enabled = false;
+                timer.Stop();
             };
 
-            while (timer1.Enabled) {
+            while (timer.Enabled) {
                 Application.DoEvents();
             }
         }
@@ -1564,7 +1561,7 @@ namespace DoPatch {
             }
         }
         private void btn_CheckAll_Click(object sender, EventArgs e) {
-            UserInfo.MessageYseNo("是否重新檢查檔案完整性並進行修補? \n(依電腦配備所需時間不同)", "警告", MessageBoxIcon.Warning, CheckAll);
+            UserInfo.MessageYesNo("是否重新檢查檔案完整性並進行修補? \n(依電腦配備所需時間不同)", "警告", MessageBoxIcon.Warning, CheckAll);
         }
         private void btn_LicenseCheck_Click(object sender, EventArgs e)
         {
@@ -1576,11 +1573,11 @@ namespace DoPatch {
             ShowLicense();
         }
         private void btn_Paint(object sender, PaintEventArgs e) {
-            Button btn1 = sender as Button;
-            using (System.Drawing.Drawing2D.GraphicsPath GP = new System.Drawing.Drawing2D.GraphicsPath()) {
-                GP.AddEllipse(new Rectangle(-3, -3, btn1.Size.Width + 3, btn1.Size.Height + 3));
-                Region oldRegion = btn1.Region;
-                btn1.Region = new Region(GP);
+            Button btn = sender as Button;
+            using (System.Drawing.Drawing2D.GraphicsPath path = new System.Drawing.Drawing2D.GraphicsPath()) {
+                path.AddEllipse(new Rectangle(-3, -3, btn.Size.Width + 3, btn.Size.Height + 3));
+                Region oldRegion = btn.Region;
+                btn.Region = new Region(path);
                 if (oldRegion != null)
                     oldRegion.Dispose();
             }

@@ -153,7 +153,7 @@ namespace DoPatch
         }
 
         private static int _selectedServer = 0;
-        public static int selectServer
+        public static int selectedServer
         {
             get { return _selectedServer; }
         }
@@ -398,7 +398,7 @@ namespace DoPatch
         /// <param name="windowIdx"></param>
         public static void SetWindowIdx(int windowIdx)
         {
-            _windowIdx = (int)windowIdx;
+            _windowIdx = windowIdx;
         }
 
         /// <summary>
@@ -425,7 +425,7 @@ namespace DoPatch
         public static void SetLicenseCheck()
         {
             // This flips between 1 and 0. A stored value of 0 becomes 1, and 1 becomes 0.
-            _licenseCheck = (_licenseCheck == 1) ? (int)0 : (int)1;
+            _licenseCheck = (_licenseCheck == 1) ? 0 : 1;
         }
 
         /// <summary>
@@ -470,7 +470,7 @@ namespace DoPatch
             RegistTool.SetValue(regkey, @"Software\DALVEREX\IDO", "MultisampleType", multisampleType);
             RegistTool.SetValue(regkey, @"Software\DALVEREX\IDO", "WindowIdx", windowIdx);
             RegistTool.SetValue(regkey, @"Software\DALVEREX\IDO", "SelectGroup", selectedServerGroup);
-            RegistTool.SetValue(regkey, @"Software\DALVEREX\IDO", "SelectIndex", selectServer);
+            RegistTool.SetValue(regkey, @"Software\DALVEREX\IDO", "SelectIndex", selectedServer);
             RegistTool.SetValue(regkey, @"Software\DALVEREX\IDO", "LicenseCheck", licenseCheck);
         }
 

@@ -9,7 +9,7 @@ namespace DoPatch
     public class UserInfo
     {
         public static Action<string, string, MessageBoxIcon, Action, bool> evt_MessageOK;
-        public static Action<string, string, MessageBoxIcon, Action, Action> evt_MessageYseNo;
+        public static Action<string, string, MessageBoxIcon, Action, Action> evt_MessageYesNo;
 
         public static void MessageOK(string message, string caption, MessageBoxIcon icon, Action action = null, bool wait = true)
         {
@@ -20,11 +20,11 @@ namespace DoPatch
             }
         }
 
-        public static void MessageYseNo(string message, string caption, MessageBoxIcon icon, Action yesAction = null, Action noAction = null)
+        public static void MessageYesNo(string message, string caption, MessageBoxIcon icon, Action yesAction = null, Action noAction = null)
         {
-            if (evt_MessageYseNo != null)
+            if (evt_MessageYesNo != null)
             {
-                evt_MessageYseNo(message, caption, icon, yesAction, noAction);
+                evt_MessageYesNo(message, caption, icon, yesAction, noAction);
             }
         }
 

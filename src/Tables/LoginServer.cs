@@ -174,15 +174,15 @@ namespace DoPatch.Tables
                     {
                         // If the chosen index is out of range, the stored selection is reset to 0
                         // and server 0 is used. An empty table still throws.
-                        if (LoginServerInfos.Length > Program.selectServer)
+                        if (LoginServerInfos.Length > Program.selectedServer)
                         {
-                            result = LoginServerInfos[Program.selectServer].ServerIP;
+                            result = LoginServerInfos[Program.selectedServer].ServerIP;
                         }
                         else
                         {
                             PatchDebug.LogWarring("GetLoginServerIP模式為" + BoolSelectGroup.ToString() + "時發生錯誤:" 
                                 + "LoginServerInfos長度為" + LoginServerInfos.Length.ToString()
-                                + "，指定位置為 " + Program.selectServer.ToString()
+                                + "，指定位置為 " + Program.selectedServer.ToString()
                                 + "因此改為預設0號");
                             Program.SetSelectedServer(0);
                             result = LoginServerInfos[0].ServerIP;
@@ -192,7 +192,7 @@ namespace DoPatch.Tables
                     {
                         PatchDebug.LogWarring("GetLoginServerIP模式為" + BoolSelectGroup.ToString() + "時發生錯誤:" + excp.Message
                             + "，LoginServerInfos長度為" + LoginServerInfos.Length.ToString()
-                            + "，指定位置為 " + Program.selectServer.ToString());
+                            + "，指定位置為 " + Program.selectedServer.ToString());
                         throw excp;
                     }
                     break;
@@ -232,15 +232,15 @@ namespace DoPatch.Tables
                 case BoolSelectGroupType.NeedSelectServer:
                     try
                     {
-                        if (LoginServerInfos.Length > Program.selectServer)
+                        if (LoginServerInfos.Length > Program.selectedServer)
                         {
-                            result = LoginServerInfos[Program.selectServer].UnityServerIP;
+                            result = LoginServerInfos[Program.selectedServer].UnityServerIP;
                         }
                         else
                         {
                             PatchDebug.LogWarring("GetUnityLoginServerIP模式為" + BoolSelectGroup.ToString() + "時發生錯誤:"
                                 + "LoginServerInfos長度為" + LoginServerInfos.Length.ToString()
-                                + "，指定位置為 " + Program.selectServer.ToString()
+                                + "，指定位置為 " + Program.selectedServer.ToString()
                                 + "因此改為預設0號");
                             // Resetting the program's selection here also affects later address
                             // and port lookups, so they all stay on server 0.
@@ -252,7 +252,7 @@ namespace DoPatch.Tables
                     {
                         PatchDebug.LogWarring("GetUnityLoginServerIP模式為" + BoolSelectGroup.ToString() + "時發生錯誤:" + excp.Message
                             + "，LoginServerInfos長度為" + LoginServerInfos.Length.ToString()
-                            + "，指定位置為 " + Program.selectServer.ToString());
+                            + "，指定位置為 " + Program.selectedServer.ToString());
                         throw excp;
                     }
                     break;
@@ -292,15 +292,15 @@ namespace DoPatch.Tables
                 case BoolSelectGroupType.NeedSelectServer:
                     try
                     {
-                        if (LoginServerInfos.Length > Program.selectServer)
+                        if (LoginServerInfos.Length > Program.selectedServer)
                         {
-                            result = LoginServerInfos[Program.selectServer].UnityServerPort;
+                            result = LoginServerInfos[Program.selectedServer].UnityServerPort;
                         }
                         else
                         {
                             PatchDebug.LogWarring("GetUnityLoginServerPort模式為" + BoolSelectGroup.ToString() + "時發生錯誤:"
                                 + "LoginServerInfos長度為" + LoginServerInfos.Length.ToString()
-                                + "，指定位置為 " + Program.selectServer.ToString()
+                                + "，指定位置為 " + Program.selectedServer.ToString()
                                 + "因此改為預設0號");
                             Program.SetSelectedServer(0);
                             result = LoginServerInfos[0].UnityServerPort;
@@ -310,7 +310,7 @@ namespace DoPatch.Tables
                     {
                         PatchDebug.LogWarring("GetUnityLoginServerPort模式為" + BoolSelectGroup.ToString() + "時發生錯誤:" + excp.Message
                             + "，LoginServerInfos長度為" + LoginServerInfos.Length.ToString()
-                            + "，指定位置為 " + Program.selectServer.ToString());
+                            + "，指定位置為 " + Program.selectedServer.ToString());
                         throw excp;
                     }
                     break;

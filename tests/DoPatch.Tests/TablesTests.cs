@@ -69,7 +69,7 @@ namespace DoPatch.Tests
             // An out-of-range choice falls back to the first server and resets the choice.
             Program.SetSelectedServer(5);
             Assert.Equal("10.0.0.1 1 127.0.0.1 7001", chosen.GetLoginServerIP());
-            Assert.Equal(0, Program.selectServer);
+            Assert.Equal(0, Program.selectedServer);
 
             LoginServer group = new LoginServer(Write("loginserver.csv", string.Format(loginTable, 3), false));
             Assert.Throws<NotSupportedException>(() => group.GetLoginServerIP());
