@@ -173,8 +173,7 @@ namespace DoPatch.Tools
             // MainForm.sw_Form and MainForm.evt_Cancel must already exist when the instance is
             // first used. The cancel hook is added once, for the life of the instance.
             CheckThreadInfo info = new CheckThreadInfo(0, MainForm.sw_Form, 0, 100, MainForm.PatchState.None, string.Empty);
-            CheckManagerInfo managerInfo = new CheckManagerInfo(info, ThreadNum);
-            managerUpdateInfo = managerInfo;
+            managerUpdateInfo = new CheckManagerInfo(info, ThreadNum);
             MainForm.evt_Cancel += Cancel;
         }
         
@@ -224,7 +223,7 @@ namespace DoPatch.Tools
 
             // This must have ThreadNum entries. The loop that starts the threads indexes
             // childThreads by this array's length.
-            List<CRCData>[] CRCDatas = new List<CRCData>[4];
+            List<CRCData>[] CRCDatas = new List<CRCData>[ThreadNum];
             int index = 0;
             for (int i = 0; i < CRCDatas.Length; i++)
             {
@@ -252,12 +251,12 @@ namespace DoPatch.Tools
             clientTable_new = new CRCTable();
             // Keys are lowercased for client lookups. Unity filtering and later server lookups
             // still use the server's original casing.
-            foreach (var key in serverTable.Datas)
+            foreach (var dirEntry in serverTable.Datas)
             {
-                foreach (var value in key.Value)
+                foreach (var fileEntry in dirEntry.Value)
                 {
-                    string dir = key.Key.ToLower();
-                    string file = value.Key.ToLower();
+                    string dir = dirEntry.Key.ToLower();
+                    string file = fileEntry.Key.ToLower();
                     // Only entries that are also on the server list are carried into the new
                     // client table. Entries only the client has are dropped.
                     if (clientTable.Datas.ContainsKey(dir) && clientTable.Datas[dir].ContainsKey(file))
@@ -275,20 +274,20 @@ namespace DoPatch.Tools
                     }
                     if (parameter.Type==CheckManagerParameter.CheckType.Unity)
                     {
-                        if (key.Key.Length < @"\unity".Length)
+                        if (dirEntry.Key.Length < @"\unity".Length)
                         {
                             continue;
                         }
-                        if (key.Key.Substring(0, @"\unity".Length).ToLower()!=@"\unity")
+                        if (dirEntry.Key.Substring(0, @"\unity".Length).ToLower()!=@"\unity")
                         {
                             continue;
                         }
                     }
                     else
                     {
-                        if (key.Key.Length >= @"\unity".Length)
+                        if (dirEntry.Key.Length >= @"\unity".Length)
                         {
-                            if (key.Key.Substring(0, @"\unity".Length).ToLower()==@"\unity")
+                            if (dirEntry.Key.Substring(0, @"\unity".Length).ToLower()==@"\unity")
                             {
                                 continue;
                             }
@@ -297,9 +296,9 @@ namespace DoPatch.Tools
                     // A file is queued when the client has no record of it or the recorded CRC
                     // differs. Files are dealt round-robin: with 10 files, threads get 3, 3, 2 and
                     // 2.
-                    if (!clientTable.Datas.ContainsKey(dir) || !clientTable.Datas[dir].ContainsKey(file) || serverTable.Datas[key.Key][value.Key].CRC != clientTable.Datas[dir][file].CRC)
+                    if (!clientTable.Datas.ContainsKey(dir) || !clientTable.Datas[dir].ContainsKey(file) || serverTable.Datas[dirEntry.Key][fileEntry.Key].CRC != clientTable.Datas[dir][file].CRC)
                     {
-                        CRCDatas[index].Add(value.Value);
+                        CRCDatas[index].Add(fileEntry.Value);
                         index = (index + 1) % ThreadNum;
                         totalCheck++;
                     }
@@ -367,30 +366,30 @@ namespace DoPatch.Tools
                     else
                     {
                         StringBuilder sb = new StringBuilder();
-                        foreach (var t1 in outputDatas)
+                        foreach (var dirEntry in outputDatas)
                         {
-                            foreach (var t2 in t1.Value)
+                            foreach (var fileEntry in dirEntry.Value)
                             {
                                 // The need-update lists are built only after all threads have
                                 // stopped, so outputDatas is no longer being written. The lookup
                                 // uses the server key casing taken from CRCData.DIR/FILE, so a
                                 // casing mismatch throws KeyNotFoundException.
-                                if (outputDatas[t1.Key][t2.Key].CRC != serverTable.Datas[t1.Key][t2.Key].CRC)
+                                if (outputDatas[dirEntry.Key][fileEntry.Key].CRC != serverTable.Datas[dirEntry.Key][fileEntry.Key].CRC)
                                 {
-                                    if (t1.Key.Length>=@"\unity".Length&&t1.Key.Substring(0,@"\unity".Length).ToLower()==@"\unity")
+                                    if (dirEntry.Key.Length>=@"\unity".Length&&dirEntry.Key.Substring(0,@"\unity".Length).ToLower()==@"\unity")
                                     {
-                                        unityNeedUpdate.Add(serverTable.Datas[t1.Key][t2.Key]);
+                                        unityNeedUpdate.Add(serverTable.Datas[dirEntry.Key][fileEntry.Key]);
                                     }
-                                    else if (serverTable.Datas[t1.Key][t2.Key].FILE.ToLower() == Program.config.ExecuteProgram.ToLower())
+                                    else if (serverTable.Datas[dirEntry.Key][fileEntry.Key].FILE.ToLower() == Program.config.ExecuteProgram.ToLower())
                                     {
-                                        doNeedUpdate.Add(serverTable.Datas[t1.Key][t2.Key]);
+                                        doNeedUpdate.Add(serverTable.Datas[dirEntry.Key][fileEntry.Key]);
                                     }
                                     else
                                     {
-                                        normalNeedUpdate.Add(serverTable.Datas[t1.Key][t2.Key]);
+                                        normalNeedUpdate.Add(serverTable.Datas[dirEntry.Key][fileEntry.Key]);
                                     }
-                                    allNeedUpdate.Add(serverTable.Datas[t1.Key][t2.Key]);
-                                    string str = string.Format(logFormat, t2.Value.DIR, t2.Value.FILE, outputDatas[t1.Key][t2.Key].CRC.ToString("D10"), serverTable.Datas[t1.Key][t2.Key].CRC.ToString("D10"));
+                                    allNeedUpdate.Add(serverTable.Datas[dirEntry.Key][fileEntry.Key]);
+                                    string str = string.Format(logFormat, fileEntry.Value.DIR, fileEntry.Value.FILE, outputDatas[dirEntry.Key][fileEntry.Key].CRC.ToString("D10"), serverTable.Datas[dirEntry.Key][fileEntry.Key].CRC.ToString("D10"));
                                     sb.AppendLine(str);
                                    
                                 }

@@ -74,13 +74,12 @@ namespace DoPatch.Tools
         public Dictionary<DownloadType, long> lastErrorNowDownloads = new Dictionary<DownloadType, long>();
         public Dictionary<DownloadType, long> lastErrorTotalDownloads = new Dictionary<DownloadType, long>();
 
-        private DownloadManager() : base()
+        private DownloadManager()
         {
             System.Net.ServicePointManager.DefaultConnectionLimit = ThreadNum;
             childThreads = new Thread[ThreadNum];
             connectors = new HttpDownloadConnector[ThreadNum];
-            DownloadManagerInfo temp = new DownloadManagerInfo(new DownloadThreadInfo(0, DownloadType.None, MainForm.sw_Form, 0, 100, string.Empty, string.Empty, 0, MainForm.PatchState.None, string.Empty), ThreadNum);
-            managerUpdateInfo = temp;
+            managerUpdateInfo = new DownloadManagerInfo(new DownloadThreadInfo(0, DownloadType.None, MainForm.sw_Form, 0, 100, string.Empty, string.Empty, 0, MainForm.PatchState.None, string.Empty), ThreadNum);
 
             MainForm.evt_Cancel += Cancel;
         }
@@ -180,10 +179,10 @@ namespace DoPatch.Tools
             // startDownloadThread runs.
             if (managerParameter.Type == DownloadType.FirstDownload)
             {
-                ConnectParameter fs = new ConnectParameter(managerParameter.ServerIPs, managerParameter.ServerPorts, managerParameter.UserID, managerParameter.Password);
+                ConnectParameter connectParameter = new ConnectParameter(managerParameter.ServerIPs, managerParameter.ServerPorts, managerParameter.UserID, managerParameter.Password);
                 childThreads[0] = new Thread(ThreadConnectStart);
                 childThreads[0].IsBackground = true;
-                childThreads[0].Start(fs);
+                childThreads[0].Start(connectParameter);
 
                 UITimer.Interval = 5;
                 UpdateHandler = (sender, myEventArgs) =>
@@ -683,7 +682,7 @@ namespace DoPatch.Tools
 
             // The chosen index is stored for all later runs. The download threads read it without
             // a lock after this thread has ended.
-            ipNumber = connectors[0].GetRomdomServer(parameter.ServerIPs);
+            ipNumber = connectors[0].GetRandomServer(parameter.ServerIPs);
             PatchDebug.Log("當前連上的Server序號:" + ipNumber + "號");
         }
 

@@ -188,10 +188,10 @@ namespace DoPatch.Tools
                     new NetworkCredential(ftpUserID, ftpPassword)))
                 {
                     //修正讀取亂碼問題
-                    ftp.ConnectTimeout = DoPatch.Tools.FTPConnector.timeout;
-                    ftp.ReadTimeout = DoPatch.Tools.FTPConnector.timeout;
-                    ftp.DataConnectionConnectTimeout = DoPatch.Tools.FTPConnector.timeout;
-                    ftp.DataConnectionReadTimeout = DoPatch.Tools.FTPConnector.timeout;
+                    ftp.ConnectTimeout = timeout;
+                    ftp.ReadTimeout = timeout;
+                    ftp.DataConnectionConnectTimeout = timeout;
+                    ftp.DataConnectionReadTimeout = timeout;
                     ftp.Encoding = Encoding.GetEncoding("big5");
 
                     //連線
@@ -233,7 +233,7 @@ namespace DoPatch.Tools
                             int fileRead = 0;
 
                             //分AatchSize大小的記憶體緩衝區
-                            byte[] buffer = new byte[DoPatch.Tools.FTPConnector.bufferSize];
+                            byte[] buffer = new byte[bufferSize];
 
                             do
                             {
@@ -251,7 +251,7 @@ namespace DoPatch.Tools
                                 }
 
                                 //將檔案讀取到buffer
-                                fileRead = fileStreamSource.Read(buffer, 0, DoPatch.Tools.FTPConnector.bufferSize);
+                                fileRead = fileStreamSource.Read(buffer, 0, bufferSize);
                                 //將buffer寫到檔案
                                 fileStream.Write(buffer, 0, fileRead);
 
@@ -369,10 +369,10 @@ namespace DoPatch.Tools
                 //用持續連線不中斷避免可能的連接中斷問題
                 client.SocketKeepAlive = true;
                 //修正讀取亂碼問題
-                client.ConnectTimeout = DoPatch.Tools.FTPConnector.timeout;
-                client.ReadTimeout = DoPatch.Tools.FTPConnector.timeout;
-                client.DataConnectionConnectTimeout = DoPatch.Tools.FTPConnector.timeout;
-                client.DataConnectionReadTimeout = DoPatch.Tools.FTPConnector.timeout;
+                client.ConnectTimeout = timeout;
+                client.ReadTimeout = timeout;
+                client.DataConnectionConnectTimeout = timeout;
+                client.DataConnectionReadTimeout = timeout;
                 client.Encoding = Encoding.GetEncoding("big5");
 
                 //連線
@@ -558,7 +558,7 @@ namespace DoPatch.Tools
                         int fileRead = 0;
 
                         //分AatchSize大小的記憶體緩衝區
-                        byte[] buffer = new byte[DoPatch.Tools.FTPConnector.bufferSize];
+                        byte[] buffer = new byte[bufferSize];
 
                         do
                         {
@@ -576,7 +576,7 @@ namespace DoPatch.Tools
                             }
 
                             //將檔案讀取到buffer
-                            fileRead = fileStreamSource.Read(buffer, 0, DoPatch.Tools.FTPConnector.bufferSize);
+                            fileRead = fileStreamSource.Read(buffer, 0, bufferSize);
                             //將buffer寫到檔案
                             fileStream.Write(buffer, 0, fileRead);
 
@@ -712,19 +712,14 @@ namespace DoPatch.Tools
             //將路徑轉換成>FluentFTP可使用的方式
             string ftpFilePathFix = PathTool.PathFix(ftpFilePath);
 
-            //IP
-            string ftpServerIP = serverIP;
-            //埠號
-            int ftpPort = serverPort;
-
             //建立客戶端
-            using (var ftpClient = new FtpClient(ftpServerIP, ftpPort, new NetworkCredential(ftpUserID, ftpPassword)))
+            using (var ftpClient = new FtpClient(serverIP, serverPort, new NetworkCredential(ftpUserID, ftpPassword)))
             {
                 //修正讀取亂碼問題
-                ftpClient.ConnectTimeout = DoPatch.Tools.FTPConnector.timeout;
-                ftpClient.ReadTimeout = DoPatch.Tools.FTPConnector.timeout;
-                ftpClient.DataConnectionConnectTimeout = DoPatch.Tools.FTPConnector.timeout;
-                ftpClient.DataConnectionReadTimeout = DoPatch.Tools.FTPConnector.timeout;
+                ftpClient.ConnectTimeout = timeout;
+                ftpClient.ReadTimeout = timeout;
+                ftpClient.DataConnectionConnectTimeout = timeout;
+                ftpClient.DataConnectionReadTimeout = timeout;
                 ftpClient.Encoding = Encoding.GetEncoding("big5");
 
                 //連線
@@ -780,7 +775,7 @@ namespace DoPatch.Tools
         /// <param name="ftpUserID">ftp登入帳號</param>
         /// <param name="ftpPassword">ftp登入密碼</param>
         /// <returns></returns>
-        public int GetRomdomFtpServerIP(string[] serverIPs, int[] serverPorts, string ftpUserID, string ftpPassword)
+        public int GetRandomFtpServerIP(string[] serverIPs, int[] serverPorts, string ftpUserID, string ftpPassword)
         {
             int idxIP = -1;
 
@@ -815,10 +810,10 @@ namespace DoPatch.Tools
 
             for (int i = 0; i < serverIPs.Length; i++)
             {
-                int newIPIp = newServerIPIdx[i];
-                if (TryConnectServer(serverIPs[newIPIp], serverPorts[newIPIp], ftpUserID, ftpPassword))
+                int ipIndex = newServerIPIdx[i];
+                if (TryConnectServer(serverIPs[ipIndex], serverPorts[ipIndex], ftpUserID, ftpPassword))
                 {
-                    idxIP = newIPIp;
+                    idxIP = ipIndex;
                     break;
                 }
             }
@@ -848,13 +843,11 @@ namespace DoPatch.Tools
                 using (ftp = new FtpClient(serverIP, serverPort, new NetworkCredential(ftpUserID, ftpPassword)))
                 {
                     //修正讀取亂碼問題
-                    ftp.ConnectTimeout = DoPatch.Tools.FTPConnector.timeout;
-                    ftp.ReadTimeout = DoPatch.Tools.FTPConnector.timeout;
-                    ftp.DataConnectionConnectTimeout = DoPatch.Tools.FTPConnector.timeout;
-                    ftp.DataConnectionReadTimeout = DoPatch.Tools.FTPConnector.timeout;
+                    ftp.ConnectTimeout = timeout;
+                    ftp.ReadTimeout = timeout;
+                    ftp.DataConnectionConnectTimeout = timeout;
+                    ftp.DataConnectionReadTimeout = timeout;
                     ftp.Encoding = Encoding.GetEncoding("big5");
-
-                    string ftpFilePathFix = PathTool.PathFix("god_crc_p.txt");
 
                     //連線
                     ftp.Connect();

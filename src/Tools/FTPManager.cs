@@ -474,7 +474,7 @@ namespace DoPatch.Tools {
         private void ThreadConnectStart(object obj) {
             ConnectParameter connectParameter = obj as ConnectParameter;
             if (connectors[0] == null) { connectors[0] = new FTPConnector(0); }
-            ipNumber = connectors[0].GetRomdomFtpServerIP(connectParameter.ServerIPs, connectParameter.ServerPorts, connectParameter.UserID, connectParameter.Password);
+            ipNumber = connectors[0].GetRandomFtpServerIP(connectParameter.ServerIPs, connectParameter.ServerPorts, connectParameter.UserID, connectParameter.Password);
             PatchDebug.Log("當前連上的Server序號:" + ipNumber + "號");
         }
 

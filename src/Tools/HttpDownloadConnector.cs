@@ -143,9 +143,7 @@ namespace DoPatch.Tools
 
                 DateTime localNow = DateTime.UtcNow;
                 TimeSpan span = localNow.Subtract(new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
-                int serolinux = (int)span.TotalSeconds;
-
-                string webFilePath = urlPath;
+                int unixTime = (int)span.TotalSeconds;
 
                 //取得檔案大小
                 long totalSize = 0;
@@ -177,19 +175,19 @@ namespace DoPatch.Tools
                 }
 
                 #region 使用HttpWebRequest或FtpWebRequest
-                WebRequest _webRequest = WebRequest.Create(webFilePath);
-                if (_webRequest is HttpWebRequest)
+                WebRequest webRequest = WebRequest.Create(urlPath);
+                if (webRequest is HttpWebRequest)
                 {
-                    _webRequest = WebRequest.Create(PathTool.PathFix(string.Format("{0}?time={1}", urlPath, serolinux)));
-                    HttpWebRequest httpWebRequest = (HttpWebRequest)_webRequest;
+                    webRequest = WebRequest.Create(PathTool.PathFix(string.Format("{0}?time={1}", urlPath, unixTime)));
+                    HttpWebRequest httpWebRequest = (HttpWebRequest)webRequest;
                     if (tmpSize > 0)
                     {
                         httpWebRequest.AddRange(tmpSize);
                     }
                 }
-                else if (_webRequest is FtpWebRequest)
+                else if (webRequest is FtpWebRequest)
                 {
-                    FtpWebRequest ftpWebRequest = (FtpWebRequest)_webRequest;
+                    FtpWebRequest ftpWebRequest = (FtpWebRequest)webRequest;
                     if (tmpSize > 0)
                     {
                         ftpWebRequest.ContentOffset = tmpSize;
@@ -198,7 +196,7 @@ namespace DoPatch.Tools
                 #endregion
 
                 #region 下載檔案
-                using (Stream stream = _webRequest.GetResponse().GetResponseStream())
+                using (Stream stream = webRequest.GetResponse().GetResponseStream())
                 {
                     using (FileStream fileStream = tmpSize == 0
                         ? new FileStream(localFilePath, FileMode.Create, FileAccess.Write, FileShare.Read)
@@ -318,7 +316,7 @@ namespace DoPatch.Tools
         /// 取得可用Server網址編號
         /// </summary>
         /// <returns></returns>
-        public int GetRomdomServer(string[] serverPaths)
+        public int GetRandomServer(string[] serverPaths)
         {
             int serverNo = -1;
             int[] seedArray = new int[serverPaths.Length];

@@ -56,8 +56,8 @@ namespace DoPatch.Tests
             Assert.False(Directory.Exists(Path.Combine(dir, "..", "..", "outside")));
             Assert.True(connector.TryConnectServer(server));
             Assert.False(connector.TryConnectServer("http://127.0.0.1:18089/"));
-            Assert.Equal(0, connector.GetRomdomServer(new[] { server }));
-            Assert.Equal(-1, connector.GetRomdomServer(new[] { "http://127.0.0.1:18089/" }));
+            Assert.Equal(0, connector.GetRandomServer(new[] { server }));
+            Assert.Equal(-1, connector.GetRandomServer(new[] { "http://127.0.0.1:18089/" }));
         }
 
         [Fact]
