@@ -755,7 +755,7 @@ namespace DoPatch {
                         this.Close();
                     }
                     catch (Exception e) {
-                        PatchDebug.LogWarring("遊戲開啟失敗:" + e.Message);
+                        PatchDebug.LogWarning("遊戲開啟失敗:" + e.Message);
                         UserInfo.MessageYesNo("遊戲開啟失敗，是否嘗試檔案修補來修正問題?", "警告", MessageBoxIcon.Error, CheckAll, CancelPatchAndShowForm);
                     }
 
@@ -780,7 +780,7 @@ namespace DoPatch {
                     Program.SetRegistValue();
                 }
                 catch (Exception e) {
-                    PatchDebug.LogWarring("遊戲開啟失敗:" + e.Message);
+                    PatchDebug.LogWarning("遊戲開啟失敗:" + e.Message);
                     UserInfo.MessageYesNo("遊戲開啟失敗，是否嘗試檔案修補來修正問題?", "警告", MessageBoxIcon.Error, CheckAll, CancelPatchAndShowForm);
                 }
 
@@ -986,7 +986,7 @@ namespace DoPatch {
 
                 foreach (string delFile in delTable.DelectList ?? new List<string>()) {
                     if (!IsInGameFolder(delFile)) {
-                        PatchDebug.LogWarring("略過遊戲資料夾外的檔案:" + delFile);
+                        PatchDebug.LogWarning("略過遊戲資料夾外的檔案:" + delFile);
                         continue;
                     }
                     if (File.Exists(delFile))
@@ -1372,7 +1372,7 @@ namespace DoPatch {
             ShowForm();
         }
         private void CancelPatch() {
-            PatchDebug.LogWarring("要求取消當前流程");
+            PatchDebug.LogWarning("要求取消當前流程");
             patchSuccess = false;
             cts.Cancel();
             Hint_CheckingHint();
@@ -1411,7 +1411,7 @@ namespace DoPatch {
                 }
             }
             catch {
-                PatchDebug.LogWarring("設定螢幕選項失敗，內部設為1");
+                PatchDebug.LogWarning("設定螢幕選項失敗，內部設為1");
                 Program.SetWindowIdx(1);
             }
         }
@@ -1476,7 +1476,7 @@ namespace DoPatch {
                         Process p = new Process { StartInfo = { FileName = Program.config.UpdateProgram, Arguments = param, WindowStyle = ProcessWindowStyle.Normal } };
                         p.Start();
                     } catch (Exception e2) {
-                        PatchDebug.LogWarring("ProgramUpdate失敗:" + e2.Message);
+                        PatchDebug.LogWarning("ProgramUpdate失敗:" + e2.Message);
                         UserInfo.MessageOK("重新開啟遊戲失敗，請再次手動開啟", "警告", MessageBoxIcon.Error, CancelPatchAndShowForm);
                     }
                 }
@@ -1487,7 +1487,7 @@ namespace DoPatch {
                         p.Start();
                     }
                     catch (Exception e2) {
-                        PatchDebug.LogWarring("ProgramUpdate失敗:" + e2.Message);
+                        PatchDebug.LogWarning("ProgramUpdate失敗:" + e2.Message);
                         UserInfo.MessageOK("重新開啟遊戲失敗，請再次手動開啟", "警告", MessageBoxIcon.Error, CancelPatchAndShowForm);
                     }
                 }
@@ -1527,7 +1527,7 @@ namespace DoPatch {
                 Process.Start(delTable.WEB_ADDRESS_REGISTER);
             }
             catch (Exception ee) {
-                PatchDebug.LogWarring("開啟創建帳號網頁失敗:" + ee.Message);
+                PatchDebug.LogWarning("開啟創建帳號網頁失敗:" + ee.Message);
             }
         }
 
@@ -1551,7 +1551,7 @@ namespace DoPatch {
                 }
             }
             catch {
-                PatchDebug.LogWarring("設定伺服器選項失敗，將內部設為預設值0");
+                PatchDebug.LogWarning("設定伺服器選項失敗，將內部設為預設值0");
                 Program.SetSelectedServer(0);
             }
         }

@@ -11,7 +11,7 @@ namespace DoPatch
         public static object locker = new object();
 
         public static Action<string> evt_Log;
-        public static Action<string> evt_LogWarring;
+        public static Action<string> evt_LogWarning;
         public static Action<string> evt_LogError;
 
         private static string patchLogPath = "patchLog.txt";
@@ -64,20 +64,20 @@ namespace DoPatch
             }
         }
 
-        public static void LogWarring(string message)
+        public static void LogWarning(string message)
         {
             lock (locker)
             {
-                if (evt_LogWarring != null)
+                if (evt_LogWarning != null)
                 {
-                    evt_LogWarring(message);
+                    evt_LogWarning(message);
                 }
                 LogHelper.Instance.WriteLog(patchLogPath, string.Format(messageFormat, DateTime.Now.ToString(dateFormat), Application.ProductVersion, "警告", message), false);
             }
         }
 
         /// <summary>
-        /// Every error also uploads the whole log. The lock is re-entrant, so the LogWarring calls
+        /// Every error also uploads the whole log. The lock is re-entrant, so the LogWarning calls
         /// inside UploadLog do not deadlock.
         /// </summary>
         public static void LogError(string message)
@@ -113,7 +113,7 @@ namespace DoPatch
                 {
                     // Returns before the upload when the copy or the encoding fails; a copy
                     // already made is removed.
-                    LogWarring("產生Log的加密複製文件失敗，上傳失敗");
+                    LogWarning("產生Log的加密複製文件失敗，上傳失敗");
                     try { System.IO.File.Delete(patchLogName); } catch { }
                     return;
                 }
@@ -154,7 +154,7 @@ namespace DoPatch
                 }
                 catch (Exception e)
                 {
-                    LogWarring("Log上傳失敗:" + e.Message);
+                    LogWarning("Log上傳失敗:" + e.Message);
                 }
                 System.IO.File.Delete(patchLogName);
                 System.IO.File.Delete(zipPatchLogName);

@@ -221,7 +221,7 @@ namespace DoPatch
                 }
                 else
                 {
-                    PatchDebug.LogWarring("設定當前路徑失敗:"+constErrMess);
+                    PatchDebug.LogWarning("設定當前路徑失敗:"+constErrMess);
                 }
                 //處理啟動參數
                 if (args != null)
@@ -276,7 +276,7 @@ namespace DoPatch
                 {
                     PatchDebug.LogError("讀取"+configFile+"檔案失敗");
                     _config = new Config();
-                    PatchDebug.LogWarring("使用內存的預設表格");
+                    PatchDebug.LogWarning("使用內存的預設表格");
                 }
                 // Startup is refused if the configured game executable or the Unity client is
                 // running. Process names are compared without their extension, for example "wedo".
@@ -285,7 +285,7 @@ namespace DoPatch
                     // The mutex is released before returning, so a launch after the game exits is
                     // not blocked.
                     CloseMutex();
-                    PatchDebug.LogWarring("唯舞程式已在執行，啟動Pathc失敗");
+                    PatchDebug.LogWarning("唯舞程式已在執行，啟動Pathc失敗");
                     MessageBox.Show("遊戲已經在執行了", "警告", MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
                     return;
                 }
@@ -331,7 +331,7 @@ namespace DoPatch
                 // The mutex is closed but was not taken by this instance, because createNew was
                 // false. The running copy keeps ownership.
                 CloseMutex();
-                PatchDebug.LogWarring("Patch程式已在執行，再次啟動失敗");
+                PatchDebug.LogWarning("Patch程式已在執行，再次啟動失敗");
                 MessageBox.Show("程式已經在執行了", "警告", MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
             }
          

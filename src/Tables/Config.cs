@@ -400,7 +400,7 @@ namespace DoPatch.Tables
 			}
 			catch (Exception ex)
 			{
-				PatchDebug.LogWarring("設定Config發生錯誤,錯誤原因:" + ex.Message);
+				PatchDebug.LogWarning("設定Config發生錯誤,錯誤原因:" + ex.Message);
 				throw new PatchException.CSVException("無法讀取" + configFilePath + "表格，若檔案不存在請重新下載");
 			}
 		}

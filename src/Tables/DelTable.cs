@@ -59,7 +59,7 @@ namespace DoPatch.Tables
                     }
                     else
                     {
-                        PatchDebug.LogWarring("於讀取CRC表格時解壓失敗");
+                        PatchDebug.LogWarning("於讀取CRC表格時解壓失敗");
                     }
                 }
                 else
@@ -179,7 +179,7 @@ namespace DoPatch.Tables
             }
             catch (Exception excp)
             {
-                PatchDebug.LogWarring(excp.Message);
+                PatchDebug.LogWarning(excp.Message);
                 throw excp;
             }
             finally

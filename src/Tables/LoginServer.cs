@@ -52,7 +52,7 @@ namespace DoPatch.Tables
             }
             catch (Exception excp)
             {
-                PatchDebug.LogWarring("設定LoginServer發生錯誤,錯誤原因:" + excp.Message);
+                PatchDebug.LogWarning("設定LoginServer發生錯誤,錯誤原因:" + excp.Message);
                 // Every parse error, a bad index or a bad number, turns into one CSVException, and
                 // the caller can then offer a full update.
                 throw new CSVException("無法讀取" + loginServerFilePath + "表格，是否嘗試完整更新來修正問題?");
@@ -163,7 +163,7 @@ namespace DoPatch.Tables
                     }
                     catch (Exception excp)
                     {
-                        PatchDebug.LogWarring("GetLoginServerIP模式為" + BoolSelectGroup.ToString() + "時發生錯誤:"  + excp.Message 
+                        PatchDebug.LogWarning("GetLoginServerIP模式為" + BoolSelectGroup.ToString() + "時發生錯誤:"  + excp.Message 
                             + "，LoginServerInfos長度為" + LoginServerInfos.Length.ToString()
                             + "，指定位置為 " + "0");
                         throw excp;
@@ -180,7 +180,7 @@ namespace DoPatch.Tables
                         }
                         else
                         {
-                            PatchDebug.LogWarring("GetLoginServerIP模式為" + BoolSelectGroup.ToString() + "時發生錯誤:" 
+                            PatchDebug.LogWarning("GetLoginServerIP模式為" + BoolSelectGroup.ToString() + "時發生錯誤:" 
                                 + "LoginServerInfos長度為" + LoginServerInfos.Length.ToString()
                                 + "，指定位置為 " + Program.selectedServer.ToString()
                                 + "因此改為預設0號");
@@ -190,7 +190,7 @@ namespace DoPatch.Tables
                     }
                     catch (Exception excp)
                     {
-                        PatchDebug.LogWarring("GetLoginServerIP模式為" + BoolSelectGroup.ToString() + "時發生錯誤:" + excp.Message
+                        PatchDebug.LogWarning("GetLoginServerIP模式為" + BoolSelectGroup.ToString() + "時發生錯誤:" + excp.Message
                             + "，LoginServerInfos長度為" + LoginServerInfos.Length.ToString()
                             + "，指定位置為 " + Program.selectedServer.ToString());
                         throw excp;
@@ -198,7 +198,7 @@ namespace DoPatch.Tables
                     break;
                 case BoolSelectGroupType.NeedSelectGroup:
                 default:
-                    PatchDebug.LogWarring("GetLoginServerIP發生錯誤，BoolSelectGroup的模式不正確或尚未實作，目前模式為:" + BoolSelectGroup.ToString());
+                    PatchDebug.LogWarning("GetLoginServerIP發生錯誤，BoolSelectGroup的模式不正確或尚未實作，目前模式為:" + BoolSelectGroup.ToString());
                     throw new NotSupportedException(BoolSelectGroup.ToString());
             }
 
@@ -223,7 +223,7 @@ namespace DoPatch.Tables
                     }
                     catch (Exception excp)
                     {
-                        PatchDebug.LogWarring("GetUnityLoginServerIP模式為" + BoolSelectGroup.ToString() + "時發生錯誤:" + excp.Message
+                        PatchDebug.LogWarning("GetUnityLoginServerIP模式為" + BoolSelectGroup.ToString() + "時發生錯誤:" + excp.Message
                             + "，LoginServerInfos長度為" + LoginServerInfos.Length.ToString()
                             + "，指定位置為 " + "0");
                         throw excp;
@@ -238,7 +238,7 @@ namespace DoPatch.Tables
                         }
                         else
                         {
-                            PatchDebug.LogWarring("GetUnityLoginServerIP模式為" + BoolSelectGroup.ToString() + "時發生錯誤:"
+                            PatchDebug.LogWarning("GetUnityLoginServerIP模式為" + BoolSelectGroup.ToString() + "時發生錯誤:"
                                 + "LoginServerInfos長度為" + LoginServerInfos.Length.ToString()
                                 + "，指定位置為 " + Program.selectedServer.ToString()
                                 + "因此改為預設0號");
@@ -250,7 +250,7 @@ namespace DoPatch.Tables
                     }
                     catch (Exception excp)
                     {
-                        PatchDebug.LogWarring("GetUnityLoginServerIP模式為" + BoolSelectGroup.ToString() + "時發生錯誤:" + excp.Message
+                        PatchDebug.LogWarning("GetUnityLoginServerIP模式為" + BoolSelectGroup.ToString() + "時發生錯誤:" + excp.Message
                             + "，LoginServerInfos長度為" + LoginServerInfos.Length.ToString()
                             + "，指定位置為 " + Program.selectedServer.ToString());
                         throw excp;
@@ -258,7 +258,7 @@ namespace DoPatch.Tables
                     break;
                 case BoolSelectGroupType.NeedSelectGroup:
                 default:
-                    PatchDebug.LogWarring("GetUnityLoginServerIP發生錯誤，BoolSelectGroup的模式不正確或尚未實作，目前模式為: " + BoolSelectGroup.ToString());
+                    PatchDebug.LogWarning("GetUnityLoginServerIP發生錯誤，BoolSelectGroup的模式不正確或尚未實作，目前模式為: " + BoolSelectGroup.ToString());
                     throw new NotSupportedException(BoolSelectGroup.ToString());
             }
 
@@ -283,7 +283,7 @@ namespace DoPatch.Tables
                     }
                     catch (Exception excp)
                     {
-                        PatchDebug.LogWarring("GetUnityLoginServerPort模式為" + BoolSelectGroup.ToString() + "時發生錯誤:" + excp.Message
+                        PatchDebug.LogWarning("GetUnityLoginServerPort模式為" + BoolSelectGroup.ToString() + "時發生錯誤:" + excp.Message
                             + "，LoginServerInfos長度為" + LoginServerInfos.Length.ToString()
                             + "，指定位置為 " + "0");
                         throw excp;
@@ -298,7 +298,7 @@ namespace DoPatch.Tables
                         }
                         else
                         {
-                            PatchDebug.LogWarring("GetUnityLoginServerPort模式為" + BoolSelectGroup.ToString() + "時發生錯誤:"
+                            PatchDebug.LogWarning("GetUnityLoginServerPort模式為" + BoolSelectGroup.ToString() + "時發生錯誤:"
                                 + "LoginServerInfos長度為" + LoginServerInfos.Length.ToString()
                                 + "，指定位置為 " + Program.selectedServer.ToString()
                                 + "因此改為預設0號");
@@ -308,7 +308,7 @@ namespace DoPatch.Tables
                     }
                     catch (Exception excp)
                     {
-                        PatchDebug.LogWarring("GetUnityLoginServerPort模式為" + BoolSelectGroup.ToString() + "時發生錯誤:" + excp.Message
+                        PatchDebug.LogWarning("GetUnityLoginServerPort模式為" + BoolSelectGroup.ToString() + "時發生錯誤:" + excp.Message
                             + "，LoginServerInfos長度為" + LoginServerInfos.Length.ToString()
                             + "，指定位置為 " + Program.selectedServer.ToString());
                         throw excp;
@@ -316,7 +316,7 @@ namespace DoPatch.Tables
                     break;
                 case BoolSelectGroupType.NeedSelectGroup:
                 default:
-                    PatchDebug.LogWarring("GetUnityLoginServerPort發生錯誤，BoolSelectGroup的模式不正確或尚未實作，目前模式為: " + BoolSelectGroup.ToString());
+                    PatchDebug.LogWarning("GetUnityLoginServerPort發生錯誤，BoolSelectGroup的模式不正確或尚未實作，目前模式為: " + BoolSelectGroup.ToString());
                     throw new NotSupportedException(BoolSelectGroup.ToString());
             }
 

@@ -109,7 +109,7 @@ namespace DoPatch.Tools
                             // and CRC, and does not raise evt_Done.
                             if (cts.IsCancellationRequested == true)
                             {
-                                PatchDebug.LogWarring(filePath + "檢查CRC被中止");
+                                PatchDebug.LogWarning(filePath + "檢查CRC被中止");
                                 updateInfo = new DoPatch.Data.CheckThreadInfo(threadNum, watch, (int)Progress.Start, (int)Progress.Done, MainForm.PatchState.Checking, fileName + "檢查CRC被中止");
                                 if (evt_Error != null)
                                 {
@@ -151,7 +151,7 @@ namespace DoPatch.Tools
             }
             catch (Exception exc)
             {
-                PatchDebug.LogWarring("CalFileCRCData方法出現錯誤" + exc.Message);
+                PatchDebug.LogWarning("CalFileCRCData方法出現錯誤" + exc.Message);
                 updateInfo.UpdateInfo((int)Progress.Done, (int)Progress.Done, MainForm.PatchState.CheckError, fileName + "檢查出現錯誤");
                 if( evt_Error != null)
                 {
@@ -219,7 +219,7 @@ namespace DoPatch.Tools
             }
             catch (Exception exc)
             {
-                PatchDebug.LogWarring("CalFileCRCData方法出現錯誤" + exc.Message);
+                PatchDebug.LogWarning("CalFileCRCData方法出現錯誤" + exc.Message);
                 updateInfo.UpdateInfo((int)Progress.Done, (int)Progress.Done, MainForm.PatchState.CheckError, fileName + "檢查出現錯誤");
                 if (evt_Error != null)
                 {
@@ -248,7 +248,7 @@ namespace DoPatch.Tools
             }
             catch( Exception exc )
             {
-                PatchDebug.LogWarring("CalCRC方法出現錯誤" + exc.Message);
+                PatchDebug.LogWarning("CalCRC方法出現錯誤" + exc.Message);
                 throw exc;
             }
             return result;

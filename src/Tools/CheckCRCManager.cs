@@ -349,13 +349,13 @@ namespace DoPatch.Tools
                 // done event.
                 if (cts_Form.Token.IsCancellationRequested)
                 {
-                    PatchDebug.LogWarring("ManagerCheckStart方法被要求中止，停止所有子線程");
+                    PatchDebug.LogWarning("ManagerCheckStart方法被要求中止，停止所有子線程");
                 }
                 else
                 {
                     if (cts.Token.IsCancellationRequested)
                     {
-                        PatchDebug.LogWarring("ManagerCheckStart方法被中止，停止所有子線程");
+                        PatchDebug.LogWarning("ManagerCheckStart方法被中止，停止所有子線程");
                         managerUpdateInfo.MainInfo.UpdateInfo(nowCheck, totalCheck, MainForm.PatchState.CheckError, "檢查出現錯誤");
                         if (evt_Error != null)
                         {
@@ -489,7 +489,7 @@ namespace DoPatch.Tools
             }
             catch (Exception e)
             {
-                PatchDebug.LogWarring("ThreadCheckStart方法出現錯誤" + e.Message);
+                PatchDebug.LogWarning("ThreadCheckStart方法出現錯誤" + e.Message);
                 // One failing worker cancels all of them. The timer then reports a check error.
                 cts.Cancel();
             }

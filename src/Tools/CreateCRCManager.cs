@@ -172,7 +172,7 @@ namespace DoPatch.Tools
                         childThread.Abort();
                     }
 
-                    PatchDebug.LogWarring("ManagerCheckStart方法被要求中止，停止所有子線程");
+                    PatchDebug.LogWarning("ManagerCheckStart方法被要求中止，停止所有子線程");
                 }
                 else if (cts.Token.IsCancellationRequested)
                 {
@@ -181,7 +181,7 @@ namespace DoPatch.Tools
                         childThread.Abort();
                     }
 
-                    PatchDebug.LogWarring("ManagerCheckStart方法被中止，停止所有子線程");
+                    PatchDebug.LogWarning("ManagerCheckStart方法被中止，停止所有子線程");
                     managerUpdateInfo.UpdateInfo(
                         nowProgress,
                         totalProgress,

@@ -131,14 +131,14 @@ namespace DoPatch.Tools
                 // cts_break and return at once, and the timer then reports the disk error.
                 if (!DriverHelper.SpaceEnough(totalDownload.realByte))
                 {
-                    PatchDebug.LogWarring("磁碟剩餘空間不足，停止下載流程");
+                    PatchDebug.LogWarning("磁碟剩餘空間不足，停止下載流程");
                     cts_diskEx.Cancel();
                     cts_break.Cancel();
                 }
             }
             catch (Exception ex)
             {
-                PatchDebug.LogWarring("取得磁碟剩餘空間失敗:" + ex.Message);
+                PatchDebug.LogWarning("取得磁碟剩餘空間失敗:" + ex.Message);
                 cts_diskEx.Cancel();
                 cts_break.Cancel();
             }
@@ -150,7 +150,7 @@ namespace DoPatch.Tools
                 // FirstDownload run on this singleton, or the run stops with a connection error.
                 if (ipNumber == -1)
                 {
-                    PatchDebug.LogWarring("ManagerDownLoadStart方法出現連線錯誤:無法連上任何一個伺服器");
+                    PatchDebug.LogWarning("ManagerDownLoadStart方法出現連線錯誤:無法連上任何一個伺服器");
                     cts_webEx.Cancel();
                     cts_break.Cancel();
                 }
@@ -242,7 +242,7 @@ namespace DoPatch.Tools
 
             if (cts_Form.Token.IsCancellationRequested)
             {
-                PatchDebug.LogWarring("ManagerDownLoadUpdate方法被要求中止，停止所有子線程");
+                PatchDebug.LogWarning("ManagerDownLoadUpdate方法被要求中止，停止所有子線程");
             }
             else if (cts_webEx.Token.IsCancellationRequested)
             {
@@ -323,7 +323,7 @@ namespace DoPatch.Tools
             {
                 if (ipNumber == -1)
                 {
-                    PatchDebug.LogWarring("ThreadDownloadStart方法出現連線錯誤:無法連上任何一個伺服器");
+                    PatchDebug.LogWarning("ThreadDownloadStart方法出現連線錯誤:無法連上任何一個伺服器");
                     cts_webEx.Cancel();
                     cts_break.Cancel();
                 }
@@ -406,8 +406,8 @@ namespace DoPatch.Tools
                         }
                         catch (PatchException.DownloadException e)
                         {
-                            PatchDebug.LogWarring("第" + (now + 1) + "次嘗試下載失敗");
-                            PatchDebug.LogWarring("ThreadDownloadStart方法出現下載錯誤:" + e.Message);
+                            PatchDebug.LogWarning("第" + (now + 1) + "次嘗試下載失敗");
+                            PatchDebug.LogWarning("ThreadDownloadStart方法出現下載錯誤:" + e.Message);
                             // A size mismatch is not retried across servers. After the last
                             // attempt it is reported as a size error and is not offered as
                             // retryable.
@@ -422,11 +422,11 @@ namespace DoPatch.Tools
                         }
                         catch (System.Net.WebException e)
                         {
-                            PatchDebug.LogWarring("第" + (now + 1) + "次嘗試下載失敗");
-                            PatchDebug.LogWarring("ThreadDownloadStart方法出現連線錯誤:" + e.ToString());
+                            PatchDebug.LogWarning("第" + (now + 1) + "次嘗試下載失敗");
+                            PatchDebug.LogWarning("ThreadDownloadStart方法出現連線錯誤:" + e.ToString());
                             var response = e.Response as System.Net.FtpWebResponse;
                             if (response != null)
-                                PatchDebug.LogWarring("FTP錯誤代碼為:" + response.StatusCode);
+                                PatchDebug.LogWarning("FTP錯誤代碼為:" + response.StatusCode);
 
                             if (now >= (tryTimes - 1))
                             {
@@ -442,7 +442,7 @@ namespace DoPatch.Tools
                                 // connection error instead of using up the remaining attempts.
                                 if (!connectors[parameter.ThreadNum].TryConnectServer(parameter.ServerIPs[ipNumber]))
                                 {
-                                    PatchDebug.LogWarring("ThreadDownloadStart方法出現連線錯誤:無法連上當前伺服器");
+                                    PatchDebug.LogWarning("ThreadDownloadStart方法出現連線錯誤:無法連上當前伺服器");
                                     cts_webEx.Cancel();
                                     cts_break.Cancel();
                                     break;
@@ -451,8 +451,8 @@ namespace DoPatch.Tools
                         }
                         catch (System.Net.Sockets.SocketException e)
                         {
-                            PatchDebug.LogWarring("第" + (now + 1) + "次嘗試下載失敗");
-                            PatchDebug.LogWarring("ThreadDownloadStart方法出現連線錯誤:" + e.ToString());
+                            PatchDebug.LogWarning("第" + (now + 1) + "次嘗試下載失敗");
+                            PatchDebug.LogWarning("ThreadDownloadStart方法出現連線錯誤:" + e.ToString());
                             if (now >= (tryTimes - 1))
                             {
                                 cts_webEx.Cancel();
@@ -464,7 +464,7 @@ namespace DoPatch.Tools
                                 Thread.Sleep(1000);
                                 if (!connectors[parameter.ThreadNum].TryConnectServer(parameter.ServerIPs[ipNumber]))
                                 {
-                                    PatchDebug.LogWarring("ThreadDownloadStart方法出現連線錯誤:無法連上當前伺服器");
+                                    PatchDebug.LogWarning("ThreadDownloadStart方法出現連線錯誤:無法連上當前伺服器");
                                     cts_webEx.Cancel();
                                     cts_break.Cancel();
                                     break;
@@ -473,8 +473,8 @@ namespace DoPatch.Tools
                         }
                         catch (FluentFTP.FtpException e)
                         {
-                            PatchDebug.LogWarring("第" + (now + 1) + "次嘗試下載失敗");
-                            PatchDebug.LogWarring("ThreadDownloadStart方法出現連線錯誤:" + e.ToString());
+                            PatchDebug.LogWarning("第" + (now + 1) + "次嘗試下載失敗");
+                            PatchDebug.LogWarning("ThreadDownloadStart方法出現連線錯誤:" + e.ToString());
                             if (now >= (tryTimes - 1))
                             {
                                 cts_webEx.Cancel();
@@ -486,7 +486,7 @@ namespace DoPatch.Tools
                                 Thread.Sleep(1000);
                                 if (!connectors[parameter.ThreadNum].TryConnectServer(parameter.ServerIPs[ipNumber]))
                                 {
-                                    PatchDebug.LogWarring("ThreadDownloadStart方法出現連線錯誤:無法連上當前伺服器");
+                                    PatchDebug.LogWarning("ThreadDownloadStart方法出現連線錯誤:無法連上當前伺服器");
                                     cts_webEx.Cancel();
                                     cts_break.Cancel();
                                     break;
@@ -495,8 +495,8 @@ namespace DoPatch.Tools
                         }
                         catch (TimeoutException e)
                         {
-                            PatchDebug.LogWarring("第" + (now + 1) + "次嘗試下載失敗");
-                            PatchDebug.LogWarring("ThreadDownloadStart方法出現連線錯誤:" + e.ToString());
+                            PatchDebug.LogWarning("第" + (now + 1) + "次嘗試下載失敗");
+                            PatchDebug.LogWarning("ThreadDownloadStart方法出現連線錯誤:" + e.ToString());
                             if (now >= (tryTimes - 1))
                             {
                                 cts_webEx.Cancel();
@@ -508,7 +508,7 @@ namespace DoPatch.Tools
                                 Thread.Sleep(1000);
                                 if (!connectors[parameter.ThreadNum].TryConnectServer(parameter.ServerIPs[ipNumber]))
                                 {
-                                    PatchDebug.LogWarring("ThreadDownloadStart方法出現連線錯誤:無法連上當前伺服器");
+                                    PatchDebug.LogWarning("ThreadDownloadStart方法出現連線錯誤:無法連上當前伺服器");
                                     cts_webEx.Cancel();
                                     cts_break.Cancel();
                                     break;
@@ -517,8 +517,8 @@ namespace DoPatch.Tools
                         }
                         catch (InvalidOperationException e)
                         {
-                            PatchDebug.LogWarring("第" + (now + 1) + "次嘗試下載失敗");
-                            PatchDebug.LogWarring("ThreadDownloadStart方法出現連線錯誤:" + e.ToString());
+                            PatchDebug.LogWarning("第" + (now + 1) + "次嘗試下載失敗");
+                            PatchDebug.LogWarning("ThreadDownloadStart方法出現連線錯誤:" + e.ToString());
                             if (now >= (tryTimes - 1))
                             {
                                 cts_webEx.Cancel();
@@ -530,7 +530,7 @@ namespace DoPatch.Tools
                                 Thread.Sleep(1000);
                                 if (!connectors[parameter.ThreadNum].TryConnectServer(parameter.ServerIPs[ipNumber]))
                                 {
-                                    PatchDebug.LogWarring("ThreadDownloadStart方法出現連線錯誤:無法連上當前伺服器");
+                                    PatchDebug.LogWarning("ThreadDownloadStart方法出現連線錯誤:無法連上當前伺服器");
                                     cts_webEx.Cancel();
                                     cts_break.Cancel();
                                     break;
@@ -539,8 +539,8 @@ namespace DoPatch.Tools
                         }
                         catch (System.IO.IOException e)
                         {
-                            PatchDebug.LogWarring("第" + (now + 1) + "次嘗試下載失敗");
-                            PatchDebug.LogWarring("ThreadDownloadStart方法出現IO錯誤:" + e.Message);
+                            PatchDebug.LogWarning("第" + (now + 1) + "次嘗試下載失敗");
+                            PatchDebug.LogWarning("ThreadDownloadStart方法出現IO錯誤:" + e.Message);
                             try
                             {
                                 // An IO error triggers a space check for just this file. Running
@@ -548,7 +548,7 @@ namespace DoPatch.Tools
                                 // itself fails, it is only logged and the retry goes ahead.
                                 if (!DriverHelper.SpaceEnough(size))
                                 {
-                                    PatchDebug.LogWarring("磁碟剩餘空間不足，停止下載流程");
+                                    PatchDebug.LogWarning("磁碟剩餘空間不足，停止下載流程");
                                     cts_diskEx.Cancel();
                                     cts_break.Cancel();
                                     break;
@@ -556,7 +556,7 @@ namespace DoPatch.Tools
                             }
                             catch (Exception ex)
                             {
-                                PatchDebug.LogWarring("取得磁碟剩餘空間失敗:" + ex.Message);
+                                PatchDebug.LogWarning("取得磁碟剩餘空間失敗:" + ex.Message);
                             }
 
                             if (now >= (tryTimes - 1))
@@ -570,7 +570,7 @@ namespace DoPatch.Tools
                         }
                         catch (Exception e)
                         {
-                            PatchDebug.LogWarring("ThreadDownloadStart方法出現其他錯誤:" + e.ToString());
+                            PatchDebug.LogWarning("ThreadDownloadStart方法出現其他錯誤:" + e.ToString());
                             cts_ex.Cancel();
                             cts_break.Cancel();
                             break;
@@ -580,7 +580,7 @@ namespace DoPatch.Tools
             }
             catch (Exception e)
             {
-                PatchDebug.LogWarring("ThreadDownloadStart方法出現其他錯誤:" + e.ToString());
+                PatchDebug.LogWarning("ThreadDownloadStart方法出現其他錯誤:" + e.ToString());
                 cts_ex.Cancel();
             }
             finally

@@ -57,7 +57,7 @@ namespace DoPatch.Tools
             if (needSize >= totalCanUseSize)
             {
                 spaceEnough = false;
-                PatchDebug.LogWarring(
+                PatchDebug.LogWarning(
                     string.Format(
                     "空間不足，目前運行位置為{0}，根目錄為{1}，全可用空間為{2} byte，限制後可用空間為{3} byte，要求空間為{4} byte",
                     currentDirectory, rootHarcDiskName, totalFreeSize, availableFreeSize, needSize));
@@ -83,7 +83,7 @@ namespace DoPatch.Tools
             }
             catch (System.Exception e)
             {
-                PatchDebug.LogWarring("取得硬碟名稱失敗:" + e.Message);
+                PatchDebug.LogWarning("取得硬碟名稱失敗:" + e.Message);
                 throw e;
             }
             return rootHarcDiskName;
@@ -114,7 +114,7 @@ namespace DoPatch.Tools
             }
             catch (System.Exception e)
             {
-                PatchDebug.LogWarring("取得磁碟剩餘空間失敗:" + e.Message);
+                PatchDebug.LogWarning("取得磁碟剩餘空間失敗:" + e.Message);
                 throw e;
             }
 
@@ -147,7 +147,7 @@ namespace DoPatch.Tools
             }
             catch (System.Exception e)
             {
-                PatchDebug.LogWarring("取得磁碟剩餘空間失敗:" + e.Message);
+                PatchDebug.LogWarning("取得磁碟剩餘空間失敗:" + e.Message);
                 throw e;
             }
 
@@ -383,7 +383,7 @@ namespace DoPatch.Tools
             }
             catch (System.Exception ex)
             {
-                PatchDebug.LogWarring(string.Format("取得版號資訊失敗:{0}", ex.Message));
+                PatchDebug.LogWarning(string.Format("取得版號資訊失敗:{0}", ex.Message));
             }
 
             return isNew;

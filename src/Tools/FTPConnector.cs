@@ -239,7 +239,7 @@ namespace DoPatch.Tools
                             {
                                 if (cts.IsCancellationRequested)
                                 {
-                                    PatchDebug.LogWarring(ftpFilePath + "下載被中止");
+                                    PatchDebug.LogWarning(ftpFilePath + "下載被中止");
                                     threadInfo = new DownloadThreadInfo(threadNum, nowDownloadType, watch, 0, 100,
                                                                         fileDir, fileName, fileNowCrc, MainForm.PatchState.DownloadError,
                                                                         ftpFilePath + "下載被中止");
@@ -322,7 +322,7 @@ namespace DoPatch.Tools
             catch (Exception ex)
             {
                 //紀錄下載失敗
-                PatchDebug.LogWarring(ftpFilePath + "下載失敗:" + ex.Message);
+                PatchDebug.LogWarning(ftpFilePath + "下載失敗:" + ex.Message);
 
                 var threadInfo = new DownloadThreadInfo(threadNum, nowDownloadType, watch, 0, 100,
                                                         fileDir, fileName, fileNowCrc, MainForm.PatchState.DownloadError,
@@ -381,7 +381,7 @@ namespace DoPatch.Tools
             catch (Exception ex)
             {
                 //紀錄連線失敗
-                PatchDebug.LogWarring("ftp連線失敗:" + ex.Message);
+                PatchDebug.LogWarning("ftp連線失敗:" + ex.Message);
 
                 var threadInfo = new DownloadThreadInfo(threadNum, nowDownloadType, watch, 0, 100,
                                                         "", "", 0, MainForm.PatchState.DownloadError,
@@ -564,7 +564,7 @@ namespace DoPatch.Tools
                         {
                             if (cts.IsCancellationRequested)
                             {
-                                PatchDebug.LogWarring(ftpFilePath + "下載被中止");
+                                PatchDebug.LogWarning(ftpFilePath + "下載被中止");
                                 threadInfo = new DownloadThreadInfo(threadNum, nowDownloadType, watch, 0, 100,
                                                                     fileDir, fileName, fileNowCrc, MainForm.PatchState.DownloadError,
                                                                     ftpFilePath + "下載被中止");
@@ -646,7 +646,7 @@ namespace DoPatch.Tools
             catch (Exception ex)
             {
                 //紀錄下載失敗
-                PatchDebug.LogWarring(ftpFilePath + "下載失敗:" + ex.Message);
+                PatchDebug.LogWarning(ftpFilePath + "下載失敗:" + ex.Message);
 
                 var threadInfo = new DownloadThreadInfo(threadNum, nowDownloadType, watch, 0, 100,
                                                         fileDir, fileName, fileNowCrc, MainForm.PatchState.DownloadError,
@@ -761,7 +761,7 @@ namespace DoPatch.Tools
             //若全部都失敗則記錄警告
             if (idxIP == -1)
             {
-                PatchDebug.LogWarring("找不到可用下載IP");
+                PatchDebug.LogWarning("找不到可用下載IP");
             }
             //有找到則回傳相對應的位置
             return idxIP;
@@ -820,7 +820,7 @@ namespace DoPatch.Tools
             //若全部都失敗則記錄警告
             if (idxIP == -1)
             {
-                PatchDebug.LogWarring("找不到可用下載IP");
+                PatchDebug.LogWarning("找不到可用下載IP");
             }
             //有找到則回傳相對應的位置
             return idxIP;

@@ -137,8 +137,8 @@ namespace DoPatch.Tools {
                 // Not enough space, or a failed space check, cancels the batch before any file is
                 // fetched. The worker threads still start but return at their first cancellation
                 // check.
-                if (!DriverHelper.SpaceEnough(totalDownload.realByte)) { PatchDebug.LogWarring("磁碟剩餘空間不足，停止下載流程"); cts_diskEx.Cancel(); cts_break.Cancel(); }
-            } catch (Exception ex) { PatchDebug.LogWarring("取得磁碟剩餘空間失敗:" + ex.Message); cts_diskEx.Cancel(); cts_break.Cancel(); }
+                if (!DriverHelper.SpaceEnough(totalDownload.realByte)) { PatchDebug.LogWarning("磁碟剩餘空間不足，停止下載流程"); cts_diskEx.Cancel(); cts_break.Cancel(); }
+            } catch (Exception ex) { PatchDebug.LogWarning("取得磁碟剩餘空間失敗:" + ex.Message); cts_diskEx.Cancel(); cts_break.Cancel(); }
 
             // Starts the download workers and the progress timer. For FirstDownload this runs only
             // after the server-selection thread has ended, so ipNumber is already set.
@@ -146,7 +146,7 @@ namespace DoPatch.Tools {
                 // -1 means no server was chosen. The batch is marked as a connection error, so it
                 // ends through evt_Error with the retry flag set.
                 if (ipNumber == -1) {
-                    PatchDebug.LogWarring("ManagerDownLoadStart方法出現連線錯誤:無法連上任何一個伺服器");
+                    PatchDebug.LogWarning("ManagerDownLoadStart方法出現連線錯誤:無法連上任何一個伺服器");
                     cts_webEx.Cancel();
                     cts_break.Cancel();
                 }
@@ -219,7 +219,7 @@ namespace DoPatch.Tools {
                 // Outcome priority: form cancel, connection, size mismatch, disk, other. Several
                 // sources can be cancelled together, but only the first match is reported.
                 if (cts_Form.Token.IsCancellationRequested) {
-                    PatchDebug.LogWarring("ManagerDownLoadUpdate方法被要求中止，停止所有子線程");
+                    PatchDebug.LogWarning("ManagerDownLoadUpdate方法被要求中止，停止所有子線程");
                 } else if (cts_webEx.Token.IsCancellationRequested) {
                     // Saves progress so the next ManagerDownLoadStart of this type resumes from
                     // it.
@@ -277,7 +277,7 @@ namespace DoPatch.Tools {
             connectors[downloadParameter.ThreadNum].evt_Error += ThreadDownloadError;
             try {
                 if (ipNumber == -1) {
-                    PatchDebug.LogWarring("ThreadDownloadStart方法出現連線錯誤:無法連上任何一個伺服器");
+                    PatchDebug.LogWarning("ThreadDownloadStart方法出現連線錯誤:無法連上任何一個伺服器");
                     cts_webEx.Cancel();
                     cts_break.Cancel();
                 }
@@ -338,67 +338,67 @@ namespace DoPatch.Tools {
                             // Leaves the retry loop after a successful attempt.
                             break;
                         } catch (DownloadException ex) {
-                            PatchDebug.LogWarring("第" + (j + 1) + "次嘗試下載失敗");
-                            PatchDebug.LogWarring("ThreadDownloadStart方法出現下載錯誤:" + ex.Message);
+                            PatchDebug.LogWarning("第" + (j + 1) + "次嘗試下載失敗");
+                            PatchDebug.LogWarning("ThreadDownloadStart方法出現下載錯誤:" + ex.Message);
                             // A DownloadException is reported as a size mismatch once every
                             // attempt has failed.
                             if (j >= tryTimes - 1) { cts_sizeEx.Cancel(); cts_break.Cancel(); break; }
                             Thread.Sleep(1000);
                         } catch (WebException ex) {
-                            PatchDebug.LogWarring("第" + (j + 1) + "次嘗試下載失敗");
+                            PatchDebug.LogWarning("第" + (j + 1) + "次嘗試下載失敗");
 
-                            PatchDebug.LogWarring("ThreadDownloadStart方法出現連線錯誤:" + ex.ToString());
+                            PatchDebug.LogWarning("ThreadDownloadStart方法出現連線錯誤:" + ex.ToString());
                             FtpWebResponse response = ex.Response as FtpWebResponse;
-                            if (response != null) { PatchDebug.LogWarring("FTP錯誤代碼為:" + response.StatusCode.ToString()); }
+                            if (response != null) { PatchDebug.LogWarning("FTP錯誤代碼為:" + response.StatusCode.ToString()); }
                             if (j >= tryTimes - 1) { cts_webEx.Cancel(); cts_break.Cancel(); break; }
                             Thread.Sleep(1000);
 
                             // After a network-type failure the server is probed. If it cannot be
                             // reached, the batch stops at once instead of using the remaining
                             // attempts.
-                            if (!connectors[downloadParameter.ThreadNum].TryConnectServer(downloadParameter.ServerIPs[ipNumber], downloadParameter.ServerPorts[ipNumber], downloadParameter.UserID, downloadParameter.Password)) { PatchDebug.LogWarring("ThreadDownloadStart方法出現連線錯誤:無法連上當前伺服器"); cts_webEx.Cancel(); cts_break.Cancel(); break; }
+                            if (!connectors[downloadParameter.ThreadNum].TryConnectServer(downloadParameter.ServerIPs[ipNumber], downloadParameter.ServerPorts[ipNumber], downloadParameter.UserID, downloadParameter.Password)) { PatchDebug.LogWarning("ThreadDownloadStart方法出現連線錯誤:無法連上當前伺服器"); cts_webEx.Cancel(); cts_break.Cancel(); break; }
                         } catch (SocketException ex) {
-                            PatchDebug.LogWarring("第" + (j + 1) + "次嘗試下載失敗");
-                            PatchDebug.LogWarring("ThreadDownloadStart方法出現連線錯誤:" + ex.ToString());
+                            PatchDebug.LogWarning("第" + (j + 1) + "次嘗試下載失敗");
+                            PatchDebug.LogWarning("ThreadDownloadStart方法出現連線錯誤:" + ex.ToString());
                             if (j >= tryTimes - 1) { cts_webEx.Cancel(); cts_break.Cancel(); break; }
                             Thread.Sleep(1000);
-                            if (!connectors[downloadParameter.ThreadNum].TryConnectServer(downloadParameter.ServerIPs[ipNumber], downloadParameter.ServerPorts[ipNumber], downloadParameter.UserID, downloadParameter.Password)) { PatchDebug.LogWarring("ThreadDownloadStart方法出現連線錯誤:無法連上當前伺服器"); cts_webEx.Cancel(); cts_break.Cancel(); break; }
+                            if (!connectors[downloadParameter.ThreadNum].TryConnectServer(downloadParameter.ServerIPs[ipNumber], downloadParameter.ServerPorts[ipNumber], downloadParameter.UserID, downloadParameter.Password)) { PatchDebug.LogWarning("ThreadDownloadStart方法出現連線錯誤:無法連上當前伺服器"); cts_webEx.Cancel(); cts_break.Cancel(); break; }
                         } catch (FluentFTP.FtpException ex) {
-                            PatchDebug.LogWarring("第" + (j + 1) + "次嘗試下載失敗");
-                            PatchDebug.LogWarring("ThreadDownloadStart方法出現連線錯誤:" + ex.ToString());
+                            PatchDebug.LogWarning("第" + (j + 1) + "次嘗試下載失敗");
+                            PatchDebug.LogWarning("ThreadDownloadStart方法出現連線錯誤:" + ex.ToString());
                             if (j >= tryTimes - 1) { cts_webEx.Cancel(); cts_break.Cancel(); break; }
                             Thread.Sleep(1000);
-                            if (!connectors[downloadParameter.ThreadNum].TryConnectServer(downloadParameter.ServerIPs[ipNumber], downloadParameter.ServerPorts[ipNumber], downloadParameter.UserID, downloadParameter.Password)) { PatchDebug.LogWarring("ThreadDownloadStart方法出現連線錯誤:無法連上當前伺服器"); cts_webEx.Cancel(); cts_break.Cancel(); break; }
+                            if (!connectors[downloadParameter.ThreadNum].TryConnectServer(downloadParameter.ServerIPs[ipNumber], downloadParameter.ServerPorts[ipNumber], downloadParameter.UserID, downloadParameter.Password)) { PatchDebug.LogWarning("ThreadDownloadStart方法出現連線錯誤:無法連上當前伺服器"); cts_webEx.Cancel(); cts_break.Cancel(); break; }
                         } catch (TimeoutException ex) {
-                            PatchDebug.LogWarring("第" + (j + 1) + "次嘗試下載失敗");
-                            PatchDebug.LogWarring("ThreadDownloadStart方法出現連線錯誤:" + ex.ToString());
+                            PatchDebug.LogWarning("第" + (j + 1) + "次嘗試下載失敗");
+                            PatchDebug.LogWarning("ThreadDownloadStart方法出現連線錯誤:" + ex.ToString());
                             if (j >= tryTimes - 1) { cts_webEx.Cancel(); cts_break.Cancel(); break; }
                             Thread.Sleep(1000);
-                            if (!connectors[downloadParameter.ThreadNum].TryConnectServer(downloadParameter.ServerIPs[ipNumber], downloadParameter.ServerPorts[ipNumber], downloadParameter.UserID, downloadParameter.Password)) { PatchDebug.LogWarring("ThreadDownloadStart方法出現連線錯誤:無法連上當前伺服器"); cts_webEx.Cancel(); cts_break.Cancel(); break; }
+                            if (!connectors[downloadParameter.ThreadNum].TryConnectServer(downloadParameter.ServerIPs[ipNumber], downloadParameter.ServerPorts[ipNumber], downloadParameter.UserID, downloadParameter.Password)) { PatchDebug.LogWarning("ThreadDownloadStart方法出現連線錯誤:無法連上當前伺服器"); cts_webEx.Cancel(); cts_break.Cancel(); break; }
                         } catch (InvalidOperationException ex) {
-                            PatchDebug.LogWarring("第" + (j + 1) + "次嘗試下載失敗");
-                            PatchDebug.LogWarring("ThreadDownloadStart方法出現連線錯誤:" + ex.ToString());
+                            PatchDebug.LogWarning("第" + (j + 1) + "次嘗試下載失敗");
+                            PatchDebug.LogWarning("ThreadDownloadStart方法出現連線錯誤:" + ex.ToString());
                             if (j >= tryTimes - 1) { cts_webEx.Cancel(); cts_break.Cancel(); break; }
                             Thread.Sleep(1000);
-                            if (!connectors[downloadParameter.ThreadNum].TryConnectServer(downloadParameter.ServerIPs[ipNumber], downloadParameter.ServerPorts[ipNumber], downloadParameter.UserID, downloadParameter.Password)) { PatchDebug.LogWarring("ThreadDownloadStart方法出現連線錯誤:無法連上當前伺服器"); cts_webEx.Cancel(); cts_break.Cancel(); break; }
+                            if (!connectors[downloadParameter.ThreadNum].TryConnectServer(downloadParameter.ServerIPs[ipNumber], downloadParameter.ServerPorts[ipNumber], downloadParameter.UserID, downloadParameter.Password)) { PatchDebug.LogWarning("ThreadDownloadStart方法出現連線錯誤:無法連上當前伺服器"); cts_webEx.Cancel(); cts_break.Cancel(); break; }
                         } catch (IOException ex) {
-                            PatchDebug.LogWarring("第" + (j + 1) + "次嘗試下載失敗");
-                            PatchDebug.LogWarring("ThreadDownloadStart方法出現IO錯誤:" + ex.Message);
+                            PatchDebug.LogWarning("第" + (j + 1) + "次嘗試下載失敗");
+                            PatchDebug.LogWarning("ThreadDownloadStart方法出現IO錯誤:" + ex.Message);
                             try {
                                 // A disk-space failure stops the batch at once. A failed space
                                 // query is only logged, and the retry goes on.
-                                if (!DriverHelper.SpaceEnough(size)) { PatchDebug.LogWarring("磁碟剩餘空間不足，停止下載流程"); cts_diskEx.Cancel(); cts_break.Cancel(); break; }
-                            } catch (Exception spaceEx) { PatchDebug.LogWarring("取得磁碟剩餘空間失敗:" + spaceEx.Message); }
+                                if (!DriverHelper.SpaceEnough(size)) { PatchDebug.LogWarning("磁碟剩餘空間不足，停止下載流程"); cts_diskEx.Cancel(); cts_break.Cancel(); break; }
+                            } catch (Exception spaceEx) { PatchDebug.LogWarning("取得磁碟剩餘空間失敗:" + spaceEx.Message); }
                             if (j >= tryTimes - 1) { cts_ex.Cancel(); cts_break.Cancel(); break; }
                             Thread.Sleep(1000);
                         } catch (Exception ex) {
-                            PatchDebug.LogWarring("ThreadDownloadStart方法出現其他錯誤:" + ex.ToString());
+                            PatchDebug.LogWarning("ThreadDownloadStart方法出現其他錯誤:" + ex.ToString());
                             cts_ex.Cancel(); cts_break.Cancel(); break;
                         }
                     }
                 }
             } catch (Exception ex) {
-                PatchDebug.LogWarring("ThreadDownloadStart方法出現其他錯誤:" + ex.ToString());
+                PatchDebug.LogWarning("ThreadDownloadStart方法出現其他錯誤:" + ex.ToString());
                 cts_ex.Cancel();
             } finally {
                 // Runs on every exit path, including cancellation.

@@ -210,7 +210,7 @@ namespace DoPatch.Tools
                         {
                             if (cts.IsCancellationRequested)
                             {
-                                PatchDebug.LogWarring(urlPath + "下載被中止");
+                                PatchDebug.LogWarning(urlPath + "下載被中止");
 
                                 threadInfo = new DownloadThreadInfo(
                                     threadNum, nowDownloadType, watch, 0,
@@ -274,7 +274,7 @@ namespace DoPatch.Tools
             }
             catch (Exception ex)
             {
-                PatchDebug.LogWarring(urlPath + "下載失敗:" + ex.Message);
+                PatchDebug.LogWarning(urlPath + "下載失敗:" + ex.Message);
 
                 DownloadThreadInfo threadInfo = new DownloadThreadInfo(
                     threadNum, nowDownloadType, watch, 0,
@@ -355,7 +355,7 @@ namespace DoPatch.Tools
 
             if (serverNo == -1)
             {
-                PatchDebug.LogWarring("找不到可用下載IP");
+                PatchDebug.LogWarning("找不到可用下載IP");
             }
 
             return serverNo;

@@ -58,7 +58,7 @@ namespace DoPatch.Tools
             }
             catch
             {
-                PatchDebug.LogWarring("取得Process資訊失敗");
+                PatchDebug.LogWarning("取得Process資訊失敗");
             }
 
             return exists;

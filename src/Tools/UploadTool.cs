@@ -55,13 +55,13 @@ namespace DoPatch.Tools
                     }
                     else if (uploadStatus.IsFailure())
                     {
-                        PatchDebug.LogWarring(fileName + "上傳失敗");
+                        PatchDebug.LogWarning(fileName + "上傳失敗");
                     }
                 }
             }
             catch (Exception ex)
             {
-                PatchDebug.LogWarring(fileName + "上傳失敗:" + ex.Message);
+                PatchDebug.LogWarning(fileName + "上傳失敗:" + ex.Message);
             }
             finally
             {

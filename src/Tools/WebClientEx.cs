@@ -43,7 +43,7 @@ namespace DoPatch.Tools
                 }
                 catch (Exception ex)
                 {
-                    PatchDebug.LogWarring("CloseFTPRespone 方法出現錯誤" + ex.Message);
+                    PatchDebug.LogWarning("CloseFTPRespone 方法出現錯誤" + ex.Message);
                 }
             }
         }

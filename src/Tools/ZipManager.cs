@@ -152,7 +152,7 @@ namespace DoPatch.Tools
                 //解壓縮前先檢查剩餘空間
                 if (!DriverHelper.SpaceEnough(zipFileSize.realByte))
                 {
-                    PatchDebug.LogWarring("磁碟剩餘空間不足，停止解壓縮流程");
+                    PatchDebug.LogWarning("磁碟剩餘空間不足，停止解壓縮流程");
                     string tempStr = "偵測到磁碟空間不足，至少需要" + zipFileSize.General + "的空間，請先清理出足夠的磁碟空間再進行重試";
                     evt_Error(managerUpdateInfo, ErrorCallback, tempStr);
                     return;
@@ -160,7 +160,7 @@ namespace DoPatch.Tools
             }
             catch (Exception excp)
             {
-                PatchDebug.LogWarring("取得磁碟剩餘空間失敗:" + excp.Message);
+                PatchDebug.LogWarning("取得磁碟剩餘空間失敗:" + excp.Message);
                 UserInfo.MessageOK("偵測磁碟剩餘空間失敗，本次解壓至少需要" + zipFileSize.General + "的空間，請先確認磁碟剩餘空間充足再進行解壓"
                     , "警告", MessageBoxIcon.Exclamation, null, true);
             }
@@ -214,11 +214,11 @@ namespace DoPatch.Tools
                 //要求停止的話記錄解壓縮被使用者中斷
                 if (cts_Form.Token.IsCancellationRequested)
                 {
-                    PatchDebug.LogWarring("ManagerExtractUpdate方法被要求中止，停止所有子線程");
+                    PatchDebug.LogWarning("ManagerExtractUpdate方法被要求中止，停止所有子線程");
                 }
                 else if (cts.Token.IsCancellationRequested)//解壓縮出現其他問題
                 {
-                    PatchDebug.LogWarring("ManagerCheckStart方法被中止，停止所有子線程");
+                    PatchDebug.LogWarning("ManagerCheckStart方法被中止，停止所有子線程");
                     managerUpdateInfo.MainInfo.UpdateInfo(nowProgress, totalProgress, string.Empty, string.Empty, MainForm.PatchState.ZipExtractOver, "解壓出現錯誤");
                     //出現其他問題則詢問
                     if (evt_Error != null)
@@ -287,19 +287,19 @@ namespace DoPatch.Tools
                     }
                     catch (System.IO.IOException ex)
                     {
-                        PatchDebug.LogWarring("ThreadExtractStart方法出現IO錯誤:" + ex.Message);
+                        PatchDebug.LogWarning("ThreadExtractStart方法出現IO錯誤:" + ex.Message);
                         hasError = true;
                     }
                     catch (Exception ex)
                     {
-                        PatchDebug.LogWarring("ThreadDownloadStart方法出現其他錯誤:" + ex.ToString());
+                        PatchDebug.LogWarning("ThreadDownloadStart方法出現其他錯誤:" + ex.ToString());
                         hasError = true;
                     }
                 }
             }
             catch (Exception ex)
             {
-                PatchDebug.LogWarring("ThreadDownloadStart方法出現其他錯誤:" + ex.ToString());
+                PatchDebug.LogWarning("ThreadDownloadStart方法出現其他錯誤:" + ex.ToString());
                 hasError = true;
             }
             finally
@@ -491,7 +491,7 @@ namespace DoPatch.Tools
             }
             catch (Exception excp)
             {
-                PatchDebug.LogWarring(sourcePath + "Zip解壓失敗:" + excp.Message);
+                PatchDebug.LogWarning(sourcePath + "Zip解壓失敗:" + excp.Message);
 
                 Info = new ZipThreadInfo(threadNum, watch, 0, 100, fileDir, fileName
                     , MainForm.PatchState.ZipExtractError, sourcePath + "解壓失敗");

@@ -501,7 +501,7 @@ namespace WelviLin
                 }
                 catch (System.Exception ex)
                 {
-                    DoPatch.PatchDebug.LogWarring("Load RecordLog Fail:" + ex.Message);
+                    DoPatch.PatchDebug.LogWarning("Load RecordLog Fail:" + ex.Message);
                 }
             }
         }
@@ -552,7 +552,7 @@ namespace WelviLin
             }
             catch (System.Exception ex)
             {
-                DoPatch.PatchDebug.LogWarring("Save RecordLog Fail:" + ex.Message);
+                DoPatch.PatchDebug.LogWarning("Save RecordLog Fail:" + ex.Message);
             }
         }
         #endregion

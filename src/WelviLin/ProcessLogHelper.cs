@@ -7,7 +7,7 @@ namespace WelviLin
     {
         protected override void OnSendFail(string message)
         {
-            DoPatch.PatchDebug.LogWarring("SendLog Fail: " + message);
+            DoPatch.PatchDebug.LogWarning("SendLog Fail: " + message);
         }
 
         protected override void OnSendSuccess()
