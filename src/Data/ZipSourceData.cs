@@ -9,8 +9,8 @@ namespace DoPatch.Data
 		private string _DIR;
 		public string DIR { get { return _DIR; } }
 
-		private string _FILEWITHEXTENSION;
-		public string FILEWITHEXTENSION { get { return _FILEWITHEXTENSION; } }
+		private string _FILEWITHOUTEXTENSION;
+		public string FILEWITHOUTEXTENSION { get { return _FILEWITHOUTEXTENSION; } }
 
 		private string _FILE;
 		public string FILE { get { return _FILE; } }
@@ -20,7 +20,7 @@ namespace DoPatch.Data
 
 		public ZipSourceData(string path)
 		{
-			_FILEWITHEXTENSION = System.IO.Path.GetFileNameWithoutExtension(path);
+			_FILEWITHOUTEXTENSION = System.IO.Path.GetFileNameWithoutExtension(path);
 			_EXTENSION = System.IO.Path.GetExtension(path);
 			_FILE = System.IO.Path.GetFileName(path);
 			// DIR is rebuilt from the path's segments, leaving out every one equal to the file
@@ -42,7 +42,7 @@ namespace DoPatch.Data
 			// This overload takes DIR as given, without splitting or combining.
 			_DIR = DIR;
 			_FILE = FILE;
-			_FILEWITHEXTENSION = System.IO.Path.GetFileNameWithoutExtension(FILE);
+			_FILEWITHOUTEXTENSION = System.IO.Path.GetFileNameWithoutExtension(FILE);
 			_EXTENSION = System.IO.Path.GetExtension(FILE);
 		}
 	}

@@ -4,6 +4,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using DoPatch.Data;
 
 namespace DoPatch.Tools
 {
@@ -13,9 +14,9 @@ namespace DoPatch.Tools
 	/// </summary>
 	public class CRC32Checker
 	{
-        public Action<System.Object> evt_Update;
-        public Action<System.Object> evt_Error;
-        public Action<System.Object> evt_Done;
+        public Action<object> evt_Update;
+        public Action<object> evt_Error;
+        public Action<object> evt_Done;
 
         enum Progress
         {
@@ -61,15 +62,15 @@ namespace DoPatch.Tools
         /// Returns length, CRC and last write time of dirName joined with fileName. A missing file
         /// is not an error: it yields length 0, CRC 0 and the default DateTime text.
         /// </summary>
-        public DoPatch.Data.CRCData CalFileCRCData (string dirName , string fileName)
+        public CRCData CalFileCRCData (string dirName , string fileName)
         {
             watch.Reset();
             watch.Start();
             cts = new CancellationTokenSource();
 
-            DoPatch.Data.CRCData result = null;
+            CRCData result = null;
             // Progress runs from 0 to Done (3): start, init, checking, done.
-            DoPatch.Data.CheckThreadInfo updateInfo = new DoPatch.Data.CheckThreadInfo(threadNum , watch , (int)Progress.Start , (int)Progress.Done, MainForm.PatchState.Checking, fileName + "檢查開始");
+            CheckThreadInfo updateInfo = new CheckThreadInfo(threadNum , watch , (int)Progress.Start , (int)Progress.Done, MainForm.PatchState.Checking, fileName + "檢查開始");
             if( evt_Update != null)
             {
                 evt_Update(updateInfo);
@@ -77,22 +78,22 @@ namespace DoPatch.Tools
 
             try
             {
-                string filePath = PathTool.PathCombine(new string[] { dirName, fileName });
+                string filePath = PathTool.PathCombine(dirName, fileName);
                 long fileLength = 0;
                 uint fileCRC = 0;
                 // Fixed en-US culture keeps day and month names in English whatever the machine
                 // locale is.
                 string lastWriteTime = default(DateTime).ToString("ddd MMM dd HH:mm:ss yyyy", CultureInfo.CreateSpecificCulture("en-US"));
    
-                updateInfo.UpdateInfo(1, (int)Progress.Done, MainForm.PatchState.Checking, "初始化");
+                updateInfo.UpdateInfo((int)Progress.Init, (int)Progress.Done, MainForm.PatchState.Checking, "初始化");
                 if (evt_Update != null)
                 {
                     evt_Update(updateInfo);
                 }
 
-                if (File.Exists(filePath) == true)
+                if (File.Exists(filePath))
                 {
-                    updateInfo.UpdateInfo(2, (int)Progress.Done, MainForm.PatchState.Checking, fileName + "檔案存在，更新資料");
+                    updateInfo.UpdateInfo((int)Progress.Checking, (int)Progress.Done, MainForm.PatchState.Checking, fileName + "檔案存在，更新資料");
                     if( evt_Update != null )
                     {
                         evt_Update(updateInfo);
@@ -101,21 +102,20 @@ namespace DoPatch.Tools
                     int readCount = 0;
                     using (FileStream sourceStream = File.OpenRead(filePath))
                     {
-                        readCount = 0;
                         byte[] buffer = new byte[bufferSize];
                         do
                         {
                             // Checked before each read; a cancelled check returns partial length
                             // and CRC, and does not raise evt_Done.
-                            if (cts.IsCancellationRequested == true)
+                            if (cts.IsCancellationRequested)
                             {
                                 PatchDebug.LogWarning(filePath + "檢查CRC被中止");
-                                updateInfo = new DoPatch.Data.CheckThreadInfo(threadNum, watch, (int)Progress.Start, (int)Progress.Done, MainForm.PatchState.Checking, fileName + "檢查CRC被中止");
+                                updateInfo = new CheckThreadInfo(threadNum, watch, (int)Progress.Start, (int)Progress.Done, MainForm.PatchState.Checking, fileName + "檢查CRC被中止");
                                 if (evt_Error != null)
                                 {
                                     evt_Error(updateInfo);
                                 }
-                                return new DoPatch.Data.CRCData(dirName, fileName, fileLength, fileCRC, lastWriteTime);
+                                return new CRCData(dirName, fileName, fileLength, fileCRC, lastWriteTime);
                             }
 
                             readCount = sourceStream.Read(buffer, 0, bufferSize);
@@ -141,7 +141,7 @@ namespace DoPatch.Tools
                     // Read after hashing, in the same format as the default above.
                     lastWriteTime = File.GetLastWriteTime(filePath).ToString("ddd MMM dd HH:mm:ss yyyy", CultureInfo.CreateSpecificCulture("en-US"));
                 }
-                result = new DoPatch.Data.CRCData(dirName, fileName, fileLength, fileCRC, lastWriteTime);
+                result = new CRCData(dirName, fileName, fileLength, fileCRC, lastWriteTime);
 
                 updateInfo.UpdateInfo((int)Progress.Done, (int)Progress.Done, MainForm.PatchState.Checking, fileName + "檢查完成");
                 if( evt_Done != null)
@@ -174,14 +174,14 @@ namespace DoPatch.Tools
         /// Same flow as the overload above but the file is never read: the given crc is trusted and
         /// length is always reported as 0.
         /// </summary>
-        public DoPatch.Data.CRCData CalFileCRCData(string dirName, string fileName , uint crc )
+        public CRCData CalFileCRCData(string dirName, string fileName , uint crc )
         {
             watch.Reset();
             watch.Start();
             cts = new CancellationTokenSource();
 
-            DoPatch.Data.CRCData result = null;
-            DoPatch.Data.CheckThreadInfo updateInfo = new DoPatch.Data.CheckThreadInfo(threadNum, watch, (int)Progress.Start, (int)Progress.Done, MainForm.PatchState.Checking, fileName + "檢查開始");
+            CRCData result = null;
+            CheckThreadInfo updateInfo = new CheckThreadInfo(threadNum, watch, (int)Progress.Start, (int)Progress.Done, MainForm.PatchState.Checking, fileName + "檢查開始");
             if (evt_Update != null)
             {
                 evt_Update(updateInfo);
@@ -189,19 +189,19 @@ namespace DoPatch.Tools
 
             try
             {
-                string filePath = PathTool.PathCombine(new string[] { dirName, fileName });
+                string filePath = PathTool.PathCombine(dirName, fileName);
                 long fileLength = 0;
                 string lastWriteTime = default(DateTime).ToString("ddd MMM dd HH:mm:ss yyyy", CultureInfo.CreateSpecificCulture("en-US"));
 
-                updateInfo.UpdateInfo(1, (int)Progress.Done, MainForm.PatchState.Checking, "初始化");
+                updateInfo.UpdateInfo((int)Progress.Init, (int)Progress.Done, MainForm.PatchState.Checking, "初始化");
                 if (evt_Update != null)
                 {
                     evt_Update(updateInfo);
                 }
 
-                if (File.Exists(filePath) == true)
+                if (File.Exists(filePath))
                 {
-                    updateInfo.UpdateInfo(2, (int)Progress.Done, MainForm.PatchState.Checking, fileName + "檔案存在，更新資料");
+                    updateInfo.UpdateInfo((int)Progress.Checking, (int)Progress.Done, MainForm.PatchState.Checking, fileName + "檔案存在，更新資料");
                     if (evt_Update != null)
                     {
                         evt_Update(updateInfo);
@@ -209,7 +209,7 @@ namespace DoPatch.Tools
 
                     lastWriteTime = File.GetLastWriteTime(filePath).ToString("ddd MMM dd HH:mm:ss yyyy", CultureInfo.CreateSpecificCulture("en-US"));
                 }
-                result = new DoPatch.Data.CRCData(dirName, fileName, fileLength, crc, lastWriteTime);
+                result = new CRCData(dirName, fileName, fileLength, crc, lastWriteTime);
 
                 updateInfo.UpdateInfo((int)Progress.Done, (int)Progress.Done, MainForm.PatchState.Checking, fileName + "檢查完成");
                 if (evt_Done != null)

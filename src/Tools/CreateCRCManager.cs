@@ -131,12 +131,12 @@ namespace DoPatch.Tools
             cts_Form = new CancellationTokenSource();
             Data.CreateManagerParameter parameter = obj as Data.CreateManagerParameter;
 
-            childThread = new Thread(ThreadDownloadStart);
+            childThread = new Thread(ThreadCreateStart);
             childThread.IsBackground = true;
             childThread.Start(parameter);
 
             UITimer.Interval = 5;
-            UpdateHandler = this.ManagerCheckUpdate;
+            UpdateHandler = this.ManagerCreateUpdate;
             UITimer.Tick += UpdateHandler;
             UITimer.Start();
         }
@@ -146,7 +146,7 @@ namespace DoPatch.Tools
         /// </summary>
         /// <param name="obj"></param>
         /// <param name="myEventArgs"></param>
-        private void ManagerCheckUpdate(object obj, EventArgs myEventArgs)
+        private void ManagerCreateUpdate(object obj, EventArgs myEventArgs)
         {
             if (childThread == null) return;
             
@@ -190,8 +190,8 @@ namespace DoPatch.Tools
 
                     if (evt_Error != null)
                     {
-                        string str = "產生本地檢查檔案失敗，是否再次產生檔案?";
-                        evt_Error(managerUpdateInfo, this.ErrorCallback , str);
+                        string message = "產生本地檢查檔案失敗，是否再次產生檔案?";
+                        evt_Error(managerUpdateInfo, this.ErrorCallback , message);
                     } 
                 }
                 else
@@ -216,7 +216,7 @@ namespace DoPatch.Tools
         /// 線程開始產生CRC方法
         /// </summary>
         /// <param name="obj"></param>
-        private void ThreadDownloadStart(object obj)
+        private void ThreadCreateStart(object obj)
         {
             Data.CreateManagerParameter parameter = obj as Data.CreateManagerParameter;
 
@@ -258,9 +258,7 @@ namespace DoPatch.Tools
         {
             lock (Program.locker)
             {
-                Data.CreateCRCTxtInfo downloadThreadInfo = obj as Data.CreateCRCTxtInfo;
-
-                managerUpdateInfo = downloadThreadInfo;
+                managerUpdateInfo = obj as Data.CreateCRCTxtInfo;
             }
         }
 
@@ -272,9 +270,7 @@ namespace DoPatch.Tools
         {
             lock (Program.locker)
             {
-                Data.CreateCRCTxtInfo downloadThreadInfo = obj as Data.CreateCRCTxtInfo;
-
-                managerUpdateInfo = downloadThreadInfo;
+                managerUpdateInfo = obj as Data.CreateCRCTxtInfo;
                 nowProgress++;
             }
         }
@@ -287,9 +283,7 @@ namespace DoPatch.Tools
         {
             lock (Program.locker)
             {
-                Data.CreateCRCTxtInfo downloadThreadInfo = obj as Data.CreateCRCTxtInfo;
-
-                managerUpdateInfo = downloadThreadInfo;
+                managerUpdateInfo = obj as Data.CreateCRCTxtInfo;
             }
         }
 

@@ -14,7 +14,7 @@ namespace DoPatch.Tools
     public static class DriverHelper
     {
         private static string currentDirectory;
-        private static string rootHarcDiskName;
+        private static string rootHardDiskName;
 
         /// <summary>
         /// 當前磁盤可用空間
@@ -60,7 +60,7 @@ namespace DoPatch.Tools
                 PatchDebug.LogWarning(
                     string.Format(
                     "空間不足，目前運行位置為{0}，根目錄為{1}，全可用空間為{2} byte，限制後可用空間為{3} byte，要求空間為{4} byte",
-                    currentDirectory, rootHarcDiskName, totalFreeSize, availableFreeSize, needSize));
+                    currentDirectory, rootHardDiskName, totalFreeSize, availableFreeSize, needSize));
             }
             else
             {
@@ -79,14 +79,14 @@ namespace DoPatch.Tools
             try
             {
                 currentDirectory = Environment.CurrentDirectory;
-                rootHarcDiskName = Path.GetPathRoot(currentDirectory);
+                rootHardDiskName = Path.GetPathRoot(currentDirectory);
             }
             catch (System.Exception e)
             {
                 PatchDebug.LogWarning("取得硬碟名稱失敗:" + e.Message);
                 throw e;
             }
-            return rootHarcDiskName;
+            return rootHardDiskName;
         }
 
         /// <summary>
@@ -158,7 +158,7 @@ namespace DoPatch.Tools
         /// 取得外部IP
         /// </summary>
         /// <returns></returns>
-        public static string GetExtenalIpAddress()
+        public static string GetExternalIpAddress()
         {
             string ipAddress = "";
             string ipCheckUrl = "https://ip-check.example/ip/";
@@ -241,7 +241,7 @@ namespace DoPatch.Tools
         {
             try
             {
-                return Environment.UserName.ToString();
+                return Environment.UserName;
             }
             catch
             {
@@ -358,27 +358,27 @@ namespace DoPatch.Tools
                 PatchDebug.Log(string.Format("目前版號為:{0},比較的版號為:{1}", myFVI.FileVersion, compareFVI.FileVersion));
                 if (myFVI.FileMajorPart > compareFVI.FileMajorPart)
                 {
-                    PatchDebug.Log(string.Format("目前版號較新"));
+                    PatchDebug.Log("目前版號較新");
                     isNew = false;
                 }
                 else if (myFVI.FileMajorPart == compareFVI.FileMajorPart && myFVI.FileMinorPart > compareFVI.FileMinorPart)
                 {
-                    PatchDebug.Log(string.Format("目前版號較新"));
+                    PatchDebug.Log("目前版號較新");
                     isNew = false;
                 }
                 else if (myFVI.FileMajorPart == compareFVI.FileMajorPart && myFVI.FileMinorPart == compareFVI.FileMinorPart && myFVI.FileBuildPart > compareFVI.FileBuildPart)
                 {
-                    PatchDebug.Log(string.Format("目前版號較新"));
+                    PatchDebug.Log("目前版號較新");
                     isNew = false;
                 }
                 else if (myFVI.FileMajorPart == compareFVI.FileMajorPart && myFVI.FileMinorPart == compareFVI.FileMinorPart && myFVI.FileBuildPart == compareFVI.FileBuildPart && myFVI.FilePrivatePart > compareFVI.FilePrivatePart)
                 {
-                    PatchDebug.Log(string.Format("目前版號較新"));
+                    PatchDebug.Log("目前版號較新");
                     isNew = false;
                 }
                 else
                 {
-                    PatchDebug.Log(string.Format("目前版號較舊"));
+                    PatchDebug.Log("目前版號較舊");
                 }
             }
             catch (System.Exception ex)

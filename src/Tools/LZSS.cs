@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 
 namespace DoPatch.Tools
@@ -99,14 +98,14 @@ namespace DoPatch.Tools
             int q = 1;
             int p = m_text_buf[r] + LZSS_N + 1;
 
-            m_rson[(r)] = LZSS_NIL; m_lson[(r)] = LZSS_NIL; m_match_length = ((0));
+            m_rson[r] = LZSS_NIL; m_lson[r] = LZSS_NIL; m_match_length = 0;
             while (true)
             {
                 // nodeを末端まで渡り歩く
                 if (q >= 0)
                 {
-                    if (m_rson[((p))] != LZSS_NIL)
-                        p = m_rson[((p))];
+                    if (m_rson[p] != LZSS_NIL)
+                        p = m_rson[p];
                     else
                     {
                         m_rson[p] = r;
@@ -116,8 +115,8 @@ namespace DoPatch.Tools
                 }
                 else
                 {
-                    if (m_lson[((p))] != LZSS_NIL)
-                        p = m_lson[((p))];
+                    if (m_lson[p] != LZSS_NIL)
+                        p = m_lson[p];
                     else
                     {
                         m_lson[p] = r;
@@ -200,11 +199,6 @@ namespace DoPatch.Tools
         /// <param name="outputFileNameForEncode"></param>
         public void EncodeFile(string inputFileNameForEncode, string outputFileNameForEncode)
         {
-            Stopwatch sw = new Stopwatch();
-
-            sw.Reset();
-            sw.Start();
-
             byte[] ReadBytes = File.ReadAllBytes(inputFileNameForEncode);
 
             List<byte> WriteBytes;
@@ -214,8 +208,6 @@ namespace DoPatch.Tools
             {
                 writer.Write(WriteBytes.ToArray());
             }
-
-            sw.Stop();
         }
 
         /// <summary>
@@ -239,13 +231,13 @@ namespace DoPatch.Tools
             int init_position = 0;
 
             //ヘッダーを格納
-            WriteBytes.Add((byte)0x05);
-            WriteBytes.Add((byte)0x16);
+            WriteBytes.Add(0x05);
+            WriteBytes.Add(0x16);
             for (int i = 0; i < size_convert.Length; i++)
             {
                 WriteBytes.Add(size_convert[i]);
             }
-            WriteBytes.Add((byte)0x5a);
+            WriteBytes.Add(0x5a);
 
             //圧縮処理
             {
@@ -307,7 +299,7 @@ namespace DoPatch.Tools
                     else
                     {
                         code_buf[code_buf_ptr++] = (byte)m_match_position;
-                        code_buf[code_buf_ptr++] = (byte)((int)((m_match_position >> 4) & 0xf0) | (m_match_length - THRESHOLD - 1));
+                        code_buf[code_buf_ptr++] = (byte)(((m_match_position >> 4) & 0xf0) | (m_match_length - THRESHOLD - 1));
                     }
 
                     if ((mask <<= 1) == 0)
@@ -333,8 +325,8 @@ namespace DoPatch.Tools
                         DeleteNode(s);
                         m_text_buf[s] = readByte;
                         if (s < (LZSS_F - 1)) m_text_buf[s + LZSS_N] = readByte;
-                        s = (s + 1) & 0xfff;
-                        r = (r + 1) & 0xfff;
+                        s = (s + 1) & (LZSS_N - 1);
+                        r = (r + 1) & (LZSS_N - 1);
                         InsertNode(r);
                     }
 
@@ -342,8 +334,8 @@ namespace DoPatch.Tools
                     {
                         DeleteNode(s);
 
-                        s = (s + 1) & 0xfff;
-                        r = (r + 1) & 0xfff;
+                        s = (s + 1) & (LZSS_N - 1);
+                        r = (r + 1) & (LZSS_N - 1);
 
                         if (--len != 0)
                             InsertNode(r);
@@ -372,11 +364,6 @@ namespace DoPatch.Tools
         /// <returns></returns>
         public bool DecodeToFile(string inputFileNameForDecode, string outputFileNameForDecode)
         {
-            Stopwatch sw = new Stopwatch();
-
-            sw.Reset();
-            sw.Start();
-
             byte[] ReadBytes = File.ReadAllBytes(inputFileNameForDecode);
 
             List<byte> WriteBytes;
@@ -390,19 +377,12 @@ namespace DoPatch.Tools
                 }
             }
 
-            sw.Stop();
-
             return result;
         }
 
         public bool DecodeToStream(string inputFileNameForDecode, out Stream outputStream)
         {
             outputStream = null;
-
-            Stopwatch sw = new Stopwatch();
-
-            sw.Reset();
-            sw.Start();
 
             byte[] ReadBytes = File.ReadAllBytes(inputFileNameForDecode);
 
@@ -414,19 +394,12 @@ namespace DoPatch.Tools
                 outputStream = new MemoryStream(WriteBytes.ToArray());
             }
 
-            sw.Stop();
-
             return result;
         }
 
         public bool DecodeToStream(Stream inputStreamForDecode, out Stream outputStream)
         {
             outputStream = null;
-
-            Stopwatch sw = new Stopwatch();
-
-            sw.Reset();
-            sw.Start();
 
             byte[] ReadBytes = new byte[inputStreamForDecode.Length];
             //seek to the star position
@@ -444,8 +417,6 @@ namespace DoPatch.Tools
             {
                 outputStream = new MemoryStream(WriteBytes.ToArray());
             }
-
-            sw.Stop();
 
             return result;
         }
@@ -465,10 +436,10 @@ namespace DoPatch.Tools
             WriteBytes = new List<byte>();
             if (ReadBytes.Length >= init_position && ReadBytes[0] == 0x05 && ReadBytes[1] == 0x16)
             {
-                byte[] batc = new byte[4];
-                for (int i = 0; i < batc.Length; i++)
+                byte[] sizeBytes = new byte[4];
+                for (int i = 0; i < sizeBytes.Length; i++)
                 {
-                    batc[i] = ReadBytes[(i + 2)];
+                    sizeBytes[i] = ReadBytes[i + 2];
                 }
 
                 //解凍処理
@@ -491,9 +462,9 @@ namespace DoPatch.Tools
                                 break;
 
                             //読み込み位置の取得
-                            byte UnZip = ReadBytes[init_position++];
+                            byte readByte = ReadBytes[init_position++];
                             //上位バイトをカウンターとして使う
-                            flags = UnZip | 0xff00u;
+                            flags = readByte | 0xff00u;
                         }
 
                         // フラグに1が立っていたら、次の文字を配列へ格納
@@ -504,12 +475,12 @@ namespace DoPatch.Tools
                                 break;
 
                             //次の文字を取得
-                            byte UnZip = ReadBytes[init_position++];
+                            byte readByte = ReadBytes[init_position++];
 
                             //出力
-                            WriteBytes.Add(UnZip);
+                            WriteBytes.Add(readByte);
 
-                            m_text_buf[r++] = UnZip;
+                            m_text_buf[r++] = readByte;
                             r &= LZSS_N - 1;
                         }
                         else
@@ -523,27 +494,26 @@ namespace DoPatch.Tools
                             //次の文字の読み込み位置を取得
                             j = ReadBytes[init_position++];
 
-                            i |= (int)((j & 0xf0) << 4);
-                            j = (int)((j & 0x0f) + 2);
+                            i |= (j & 0xf0) << 4;
+                            j = (j & 0x0f) + THRESHOLD;
 
                             //辞書の文字を登録
                             for (int k = 0; k <= j; ++k)
                             {
                                 // マッチング文字を取得
-                                byte merceChar = m_text_buf[(i + k) & (LZSS_N - 1)];
+                                byte matchChar = m_text_buf[(i + k) & (LZSS_N - 1)];
 
                                 //出力
-                                WriteBytes.Add(merceChar);
+                                WriteBytes.Add(matchChar);
 
-                                m_text_buf[r++] = merceChar;
+                                m_text_buf[r++] = matchChar;
                                 r = r & (LZSS_N - 1);
                             }
                         }
                     }
 
-                    var textsize = BitConverter.ToUInt32(batc, 0);
-                    int writebyteslenght = WriteBytes.Count;
-                    if (textsize == writebyteslenght)
+                    var textsize = BitConverter.ToUInt32(sizeBytes, 0);
+                    if (textsize == WriteBytes.Count)
                         isSuccess = true;
 
                 }

@@ -79,10 +79,10 @@ namespace DoPatch.Tools
 
                 // 選取字串
                 int startIndex = pathStartIndex;
-                // Length of the kept text, not an end index: "./ab/" as last part gives
-                // Substring(2, 2), which is "ab"; a lone "/" or "./" gives none.
-                int endIndex = Math.Max(0, pathArray[i].Length - startIndex - (IsEndPath ? 1 : 0));
-                string pathString = pathArray[i].Substring(startIndex, endIndex) + (endPathIfNeedAdd ? "/" : string.Empty);
+                // "./ab/" as last part gives Substring(2, 2), which is "ab"; a lone "/" or "./"
+                // gives none.
+                int length = Math.Max(0, pathArray[i].Length - startIndex - (IsEndPath ? 1 : 0));
+                string pathString = pathArray[i].Substring(startIndex, length) + (endPathIfNeedAdd ? "/" : string.Empty);
 
                 // 轉換中文字
                 List<string> tempString = new List<string>();
@@ -156,9 +156,9 @@ namespace DoPatch.Tools
 
             // 選取字串
             int startIndex = havePathStart ? 1 : 0;
-            int endIndex = path.Length - startIndex - (IsEndPathArr ? 1 : 0);
+            int length = path.Length - startIndex - (IsEndPathArr ? 1 : 0);
 
-            return path.Substring(startIndex, endIndex);
+            return path.Substring(startIndex, length);
 
         }
 
@@ -179,7 +179,7 @@ namespace DoPatch.Tools
             System.Text.StringBuilder resultPath = new System.Text.StringBuilder();
             for (int i = 0; i < pathArray.Length; i++)
             {
-                bool havePahtStart = false;
+                bool havePathStart = false;
                 bool IsEndPathArr = false;
                 bool endPathIfNeedAdd = false;
 
@@ -188,7 +188,7 @@ namespace DoPatch.Tools
                 {
                     if (newPath[0] == '\\' || newPath[0] == '/')
                     {
-                        havePahtStart = true;
+                        havePathStart = true;
                     }
                 }
 
@@ -229,9 +229,9 @@ namespace DoPatch.Tools
                 }
 
                 // 選取字串
-                int startIndex = havePahtStart ? 1 : 0;
-                int endIndex = Math.Max(0, pathArray[i].Length - startIndex - (IsEndPathArr ? 1 : 0));
-                string pathString = pathArray[i].Substring(startIndex, endIndex) + (endPathIfNeedAdd ? "\\" : string.Empty);
+                int startIndex = havePathStart ? 1 : 0;
+                int length = Math.Max(0, pathArray[i].Length - startIndex - (IsEndPathArr ? 1 : 0));
+                string pathString = pathArray[i].Substring(startIndex, length) + (endPathIfNeedAdd ? "\\" : string.Empty);
 
                 resultPath.Append(pathString);
             }
@@ -247,8 +247,8 @@ namespace DoPatch.Tools
         /// </summary>
         public static string[] PathSplit(string path)
         {
-            char[] newPath = new char[]{'\\','/'};
-            return path.Split( newPath );
+            char[] separators = new char[]{'\\','/'};
+            return path.Split( separators );
         }
 
         /// <summary>
@@ -260,7 +260,7 @@ namespace DoPatch.Tools
         {
             // Only the first character's bytes are tested. Single-byte characters such as ASCII
             // give one byte and return false.
-            byte[] code = Encoding.GetEncoding("Big5").GetBytes(word.ToString());
+            byte[] code = Encoding.GetEncoding("Big5").GetBytes(word);
 
             if (code.Length <= 1)
                 return false;

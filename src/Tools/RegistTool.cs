@@ -14,26 +14,25 @@ namespace DoPatch.Tools
         /// <param name="key"></param>
         /// <param name="pathName"></param>
         /// <returns></returns>
-        public static bool IsRegeditExit(RegistryKey key, string pathName)
+        public static bool IsRegeditExist(RegistryKey key, string pathName)
         {
-            bool exit = false;
-            string[] subkeyNames;
-            subkeyNames = key.GetSubKeyNames();
+            bool exist = false;
+            string[] subkeyNames = key.GetSubKeyNames();
             foreach (String keyName in subkeyNames)
             {
                 if (keyName == pathName)
                 {
-                    exit = true;
-                    return exit;
+                    exist = true;
+                    return exist;
                 }
             }
-            return exit;
+            return exist;
         }
 
         public static RegistryKey SafeOpenRegedit(RegistryKey key, string pathName)
         {
             RegistryKey procKey = null;
-            if (IsRegeditExit(key, pathName))
+            if (IsRegeditExist(key, pathName))
             {
                 procKey = key.OpenSubKey(pathName, true);
             }

@@ -30,7 +30,7 @@ namespace DoPatch.Tools
                         _Instance = new StreamHelper();
                     }
                 }
-                return StreamHelper._Instance;
+                return _Instance;
 
             }
         }
@@ -60,18 +60,18 @@ namespace DoPatch.Tools
         /// <returns></returns>
         public int GetStreamLineCount(Stream stream)
         {
-            int fileLineCoount = 0;
+            int fileLineCount = 0;
             // The reader is not disposed, which would close the caller's stream.
             StreamReader sr = new StreamReader(stream);
             while (sr.ReadLine() != null)
             {
-                fileLineCoount++;
+                fileLineCount++;
             }
             // Drops the reader's buffered data, then rewinds, so the stream is at position 0 for
             // the next reader. The stream must be seekable.
             sr.DiscardBufferedData();
             sr.BaseStream.Seek(0, SeekOrigin.Begin);
-            return fileLineCoount;
+            return fileLineCount;
         }
 
         /// <summary>
@@ -133,10 +133,10 @@ namespace DoPatch.Tools
                     {
                         // Counting lines rewinds fs to 0, so reader starts at the beginning;
                         // reader has not buffered anything yet, which keeps this order valid.
-                        int lens = GetStreamLineCount(fs);
+                        int lineCount = GetStreamLineCount(fs);
                         // Reads lines 0 to index; an index past the end returns the last line, and
                         // a negative index returns an empty string.
-                        for (int i = 0; i <= index && i < lens; i++)
+                        for (int i = 0; i <= index && i < lineCount; i++)
                         {
                             text = reader.ReadLine();
                         }
@@ -175,8 +175,8 @@ namespace DoPatch.Tools
                 // Disposing this reader also closes the caller's stream.
                 using (StreamReader reader = new StreamReader(stream, encoding))
                 {
-                    int lens = GetStreamLineCount(stream);
-                    for (int i = 0; i <= index && i < lens; i++)
+                    int lineCount = GetStreamLineCount(stream);
+                    for (int i = 0; i <= index && i < lineCount; i++)
                     {
                         text = reader.ReadLine();
                     }
@@ -214,8 +214,6 @@ namespace DoPatch.Tools
                     sw.WriteLine(content);
                     result = true;
                 }
-
-                result = true;
             }
             catch (Exception)
             {

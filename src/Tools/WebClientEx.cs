@@ -33,7 +33,7 @@ namespace DoPatch.Tools
         /// <summary>
         /// 關閉與FTP的請求連線
         /// </summary>
-        public void CloseFTPRespone()
+        public void CloseFTPResponse()
         {
             if (_ftpWebRequest != null)
             {

@@ -97,9 +97,9 @@ namespace DoPatch.Tools
             cts = new CancellationTokenSource();
             cts_Form = new CancellationTokenSource();
 
-            // pObj is null when obj is not a ZipManagerParameter, and the foreach over pObj.Datas
-            // then throws before any thread starts.
-            ZipManagerParameter pObj = obj as ZipManagerParameter;
+            // parameter is null when obj is not a ZipManagerParameter, and the foreach over
+            // parameter.Datas then throws before any thread starts.
+            ZipManagerParameter parameter = obj as ZipManagerParameter;
 
             //分配子執行緒工作至子線程執行清單
             List<CRCData>[] ThreadListArr = new List<CRCData>[ThreadNum];
@@ -114,7 +114,7 @@ namespace DoPatch.Tools
 
             // Round-robin split: with ThreadNum = 1 every archive goes to list 0, and with 3
             // threads, 5 archives would go 0,1,2,0,1.
-            foreach (var data in pObj.Datas)
+            foreach (var data in parameter.Datas)
             {
                 ThreadListArr[threadSwitch].Add(data);
                 threadSwitch = (threadSwitch + 1) % ThreadNum;
@@ -153,8 +153,8 @@ namespace DoPatch.Tools
                 if (!DriverHelper.SpaceEnough(zipFileSize.realByte))
                 {
                     PatchDebug.LogWarning("磁碟剩餘空間不足，停止解壓縮流程");
-                    string tempStr = "偵測到磁碟空間不足，至少需要" + zipFileSize.General + "的空間，請先清理出足夠的磁碟空間再進行重試";
-                    evt_Error(managerUpdateInfo, ErrorCallback, tempStr);
+                    string message = "偵測到磁碟空間不足，至少需要" + zipFileSize.General + "的空間，請先清理出足夠的磁碟空間再進行重試";
+                    evt_Error(managerUpdateInfo, ErrorCallback, message);
                     return;
                 }
             }
@@ -223,8 +223,8 @@ namespace DoPatch.Tools
                     //出現其他問題則詢問
                     if (evt_Error != null)
                     {
-                        string tempStr = "解壓檔案時出現錯誤，更新失敗，是否重試?";
-                        evt_Error(managerUpdateInfo, ErrorCallback, tempStr);
+                        string message = "解壓檔案時出現錯誤，更新失敗，是否重試?";
+                        evt_Error(managerUpdateInfo, ErrorCallback, message);
                     }
                 }
                 else
@@ -249,23 +249,23 @@ namespace DoPatch.Tools
         //子線程Thread開始
         void ThreadExtractStart(object obj)
         {
-            ZipExtractParameter zObj = obj as ZipExtractParameter;
+            ZipExtractParameter parameter = obj as ZipExtractParameter;
 
             // Zipper instances are reused across runs, one per slot. The handlers are attached per
             // run and detached in finally so they do not pile up.
-            if (zippers[zObj.ThreadNum] == null)
+            if (zippers[parameter.ThreadNum] == null)
             {
-                zippers[zObj.ThreadNum] = new Zipper(zObj.ThreadNum);
+                zippers[parameter.ThreadNum] = new Zipper(parameter.ThreadNum);
             }
 
-            zippers[zObj.ThreadNum].evt_Update += ThreadExtractUpdate;
-            zippers[zObj.ThreadNum].evt_Done += ThreadExtractDone;
-            zippers[zObj.ThreadNum].evt_Error += ThreadExtractError;
+            zippers[parameter.ThreadNum].evt_Update += ThreadExtractUpdate;
+            zippers[parameter.ThreadNum].evt_Done += ThreadExtractDone;
+            zippers[parameter.ThreadNum].evt_Error += ThreadExtractError;
 
             try
             {
                 //進行開啟一個zip檔ZipFile並抽取全部ZipFile.ExtractAll(path)
-                for (int i = 0; i < zObj.Datas.Count; i += 1)
+                for (int i = 0; i < parameter.Datas.Count; i += 1)
                 {
                     // Cancellation is only checked between archives. Stopping an archive partway
                     // relies on Zipper.Cancel acting through ExtractProgress.
@@ -275,7 +275,7 @@ namespace DoPatch.Tools
                         return;
                     }
 
-                    CRCData curData = zObj.Datas[i];
+                    CRCData curData = parameter.Datas[i];
                     string dir = curData.DIR;
                     string fileName = curData.FILE;
 
@@ -283,7 +283,7 @@ namespace DoPatch.Tools
                     // archive instead of ending the thread.
                     try
                     {
-                        zippers[zObj.ThreadNum].ExtractToDirectory(dir, fileName);
+                        zippers[parameter.ThreadNum].ExtractToDirectory(dir, fileName);
                     }
                     catch (System.IO.IOException ex)
                     {
@@ -304,24 +304,24 @@ namespace DoPatch.Tools
             }
             finally
             {
-                zippers[zObj.ThreadNum].evt_Update -= ThreadExtractUpdate;
-                zippers[zObj.ThreadNum].evt_Done -= ThreadExtractDone;
-                zippers[zObj.ThreadNum].evt_Error -= ThreadExtractError;
+                zippers[parameter.ThreadNum].evt_Update -= ThreadExtractUpdate;
+                zippers[parameter.ThreadNum].evt_Done -= ThreadExtractDone;
+                zippers[parameter.ThreadNum].evt_Error -= ThreadExtractError;
             }
         }
 
         //子執行緒解壓縮更新資訊
         void ThreadExtractUpdate(object obj)
         {
-            var tempObj = (ZipThreadInfo)obj;
-            managerUpdateInfo.ChildInfoes[tempObj.ThreadNum].UpdateInfo((ZipThreadInfo)obj);
+            var info = (ZipThreadInfo)obj;
+            managerUpdateInfo.ChildInfoes[info.ThreadNum].UpdateInfo(info);
         }
 
         //子執行緒解壓縮完成後將狀態改為完成
         void ThreadExtractDone(object obj)
         {
-            var tempObj = (ZipThreadInfo)obj;
-            managerUpdateInfo.ChildInfoes[tempObj.ThreadNum].UpdateInfo((ZipThreadInfo)obj);
+            var info = (ZipThreadInfo)obj;
+            managerUpdateInfo.ChildInfoes[info.ThreadNum].UpdateInfo(info);
 
             //全部執行緒共用進度
             nowProgress++;
@@ -329,8 +329,8 @@ namespace DoPatch.Tools
         //子執行緒解壓縮錯誤
         void ThreadExtractError(object obj)
         {
-            var tempObj = (ZipThreadInfo)obj;
-            managerUpdateInfo.ChildInfoes[tempObj.ThreadNum].UpdateInfo((ZipThreadInfo)obj);
+            var info = (ZipThreadInfo)obj;
+            managerUpdateInfo.ChildInfoes[info.ThreadNum].UpdateInfo(info);
         }
 
         #endregion
