@@ -984,7 +984,7 @@ namespace DoPatch {
                 if (File.Exists("god_crc_p.txt"))
                     File.Delete("god_crc_p.txt");
 
-                foreach (string delFile in delTable.DelectList ?? new List<string>()) {
+                foreach (string delFile in delTable.DeleteList ?? new List<string>()) {
                     if (!IsInGameFolder(delFile)) {
                         PatchDebug.LogWarning("略過遊戲資料夾外的檔案:" + delFile);
                         continue;

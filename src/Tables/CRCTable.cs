@@ -56,13 +56,13 @@ namespace DoPatch.Tables
 		}
 
 		//比較兩個CRCTable ，回傳不同的資料
-		//severTable & clientTable 要比較的兩個CRCTable
-		public static Dictionary<string, Dictionary<string, CRCData>> CompareCRC(Dictionary<string, Dictionary<string, CRCData>> severTable, Dictionary<string, Dictionary<string, CRCData>> clientTable)
+		//serverTable & clientTable 要比較的兩個CRCTable
+		public static Dictionary<string, Dictionary<string, CRCData>> CompareCRC(Dictionary<string, Dictionary<string, CRCData>> serverTable, Dictionary<string, Dictionary<string, CRCData>> clientTable)
 		{
 			Dictionary<string, Dictionary<string, CRCData>> crctable = new Dictionary<string, Dictionary<string, CRCData>>();
 			Dictionary<string, CRCData> files = null;
 
-			foreach ( KeyValuePair<string, Dictionary<string, CRCData>> kvpCategory in severTable)
+			foreach ( KeyValuePair<string, Dictionary<string, CRCData>> kvpCategory in serverTable)
 			{
 				files = new Dictionary<string, CRCData>();
 				foreach ( KeyValuePair<string, CRCData> kvpFile in kvpCategory.Value)

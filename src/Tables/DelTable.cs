@@ -41,21 +41,21 @@ namespace DoPatch.Tables
         public DelTable(string delPath)
         {
             StreamReader streamReader = null;
-            System.IO.Stream compressed = null;
+            System.IO.Stream decoded = null;
 
             // A file name ending in Z or z is LZSS-compressed and is decoded to a stream first. An
             // empty path throws here.
-            bool isCompressd = delPath.Substring(delPath.Length - 1).ToUpper() == "Z";
+            bool isCompressed = delPath.Substring(delPath.Length - 1).ToUpper() == "Z";
 
             try
             {
-                if (isCompressd)
+                if (isCompressed)
                 {
                     // If decoding fails, streamReader stays null and the ReadLine below throws
                     // NullReferenceException, which is logged and rethrown.
-                    if (LZSS.Instance.DecodeToStream(delPath, out compressed))
+                    if (LZSS.Instance.DecodeToStream(delPath, out decoded))
                     {
-                        streamReader = new StreamReader(compressed);
+                        streamReader = new StreamReader(decoded);
                     }
                     else
                     {
@@ -66,113 +66,113 @@ namespace DoPatch.Tables
                 {
                     streamReader = new StreamReader(delPath);
                 }
-                string tempData = "";
-                while ((tempData = streamReader.ReadLine()) != null)
+                string line = "";
+                while ((line = streamReader.ReadLine()) != null)
                 {
-                    if (tempData == "")
+                    if (line == "")
                     {
                         continue;
                     }
 
                     //刪除檔案清單
-                    if (tempData.Length >= str_DelPath.Length && tempData.Substring(0, str_DelPath.Length) == str_DelPath)
+                    if (line.Length >= str_DelPath.Length && line.Substring(0, str_DelPath.Length) == str_DelPath)
                     {
-                        string tempStr = tempData.Substring(str_DelPath.Length);
+                        string delFile = line.Substring(str_DelPath.Length);
 
-                        // DelectList stays null when the file has no delete lines, so callers must
+                        // DeleteList stays null when the file has no delete lines, so callers must
                         // check for null and not just for an empty list.
-                        if (_DelectList == null)
+                        if (_DeleteList == null)
                         {
-                            _DelectList = new List<string>();
+                            _DeleteList = new List<string>();
                         }
 
-                        _DelectList.Add(tempStr);
+                        _DeleteList.Add(delFile);
                         continue;
                     }
 
                     //設定WEB位置
-                    if (tempData.Length >= str_WEB_ADDRESS.Length && tempData.Substring(0, str_WEB_ADDRESS.Length) == str_WEB_ADDRESS)
+                    if (line.Length >= str_WEB_ADDRESS.Length && line.Substring(0, str_WEB_ADDRESS.Length) == str_WEB_ADDRESS)
                     {
-                        _WEB_ADDRESS = tempData.Substring(str_WEB_ADDRESS.Length);
+                        _WEB_ADDRESS = line.Substring(str_WEB_ADDRESS.Length);
                         continue;
                     }
 
                     // Lines starting with ";" are their own keys, kept apart from the plain
                     // address, not dropped as comments.
-                    if (tempData.Length >= str_SEMI_WEB_ADDRESS.Length && tempData.Substring(0, str_SEMI_WEB_ADDRESS.Length) == str_SEMI_WEB_ADDRESS)
+                    if (line.Length >= str_SEMI_WEB_ADDRESS.Length && line.Substring(0, str_SEMI_WEB_ADDRESS.Length) == str_SEMI_WEB_ADDRESS)
                     {
-                        _SEMI_WEB_ADDRESS = tempData.Substring(str_SEMI_WEB_ADDRESS.Length);
+                        _SEMI_WEB_ADDRESS = line.Substring(str_SEMI_WEB_ADDRESS.Length);
                         continue;
                     }
 
-                    if (tempData.Length >= str_WEB_ADDRESS_2.Length && tempData.Substring(0, str_WEB_ADDRESS_2.Length) == str_WEB_ADDRESS_2)
+                    if (line.Length >= str_WEB_ADDRESS_2.Length && line.Substring(0, str_WEB_ADDRESS_2.Length) == str_WEB_ADDRESS_2)
                     {
-                        _WEB_ADDRESS_2 = tempData.Substring(str_WEB_ADDRESS_2.Length);
+                        _WEB_ADDRESS_2 = line.Substring(str_WEB_ADDRESS_2.Length);
                         continue;
                     }
 
-                    if (tempData.Length >= str_WEB_ADDRESS_PATCH.Length && tempData.Substring(0, str_WEB_ADDRESS_PATCH.Length) == str_WEB_ADDRESS_PATCH)
+                    if (line.Length >= str_WEB_ADDRESS_PATCH.Length && line.Substring(0, str_WEB_ADDRESS_PATCH.Length) == str_WEB_ADDRESS_PATCH)
                     {
-                        _WEB_ADDRESS_PATCH = tempData.Substring(str_WEB_ADDRESS_PATCH.Length);
+                        _WEB_ADDRESS_PATCH = line.Substring(str_WEB_ADDRESS_PATCH.Length);
                         continue;
                     }
 
                     //設定WEB位置(第2伺服器)
-                    if (tempData.Length >= str_WEB_ADDRESS_SECOND.Length && tempData.Substring(0, str_WEB_ADDRESS_SECOND.Length) == str_WEB_ADDRESS_SECOND)
+                    if (line.Length >= str_WEB_ADDRESS_SECOND.Length && line.Substring(0, str_WEB_ADDRESS_SECOND.Length) == str_WEB_ADDRESS_SECOND)
                     {
-                        _WEB_ADDRESS_SECOND = tempData.Substring(str_WEB_ADDRESS_SECOND.Length);
+                        _WEB_ADDRESS_SECOND = line.Substring(str_WEB_ADDRESS_SECOND.Length);
                         continue;
                     }
 
-                    if (tempData.Length >= str_SEMI_WEB_ADDRESS_SECOND.Length && tempData.Substring(0, str_SEMI_WEB_ADDRESS_SECOND.Length) == str_SEMI_WEB_ADDRESS_SECOND)
+                    if (line.Length >= str_SEMI_WEB_ADDRESS_SECOND.Length && line.Substring(0, str_SEMI_WEB_ADDRESS_SECOND.Length) == str_SEMI_WEB_ADDRESS_SECOND)
                     {
-                        _SEMI_WEB_ADDRESS_SECOND = tempData.Substring(str_SEMI_WEB_ADDRESS_SECOND.Length);
+                        _SEMI_WEB_ADDRESS_SECOND = line.Substring(str_SEMI_WEB_ADDRESS_SECOND.Length);
                         continue;
                     }
 
                     //設定WEB位置(帳號申請)
-                    if (tempData.Length >= str_WEB_ADDRESS_REGISTER.Length && tempData.Substring(0, str_WEB_ADDRESS_REGISTER.Length) == str_WEB_ADDRESS_REGISTER)
+                    if (line.Length >= str_WEB_ADDRESS_REGISTER.Length && line.Substring(0, str_WEB_ADDRESS_REGISTER.Length) == str_WEB_ADDRESS_REGISTER)
                     {
-                        _WEB_ADDRESS_REGISTER = tempData.Substring(str_WEB_ADDRESS_REGISTER.Length);
+                        _WEB_ADDRESS_REGISTER = line.Substring(str_WEB_ADDRESS_REGISTER.Length);
                         continue;
                     }
 
                     //設定下載最大MB數(必須大於此值)
-                    if (tempData.Length >= str_MAX_DOWNLOAD_MB.Length && tempData.Substring(0, str_MAX_DOWNLOAD_MB.Length) == str_MAX_DOWNLOAD_MB)
+                    if (line.Length >= str_MAX_DOWNLOAD_MB.Length && line.Substring(0, str_MAX_DOWNLOAD_MB.Length) == str_MAX_DOWNLOAD_MB)
                     {
                         // The value must be a plain integer. Any other text throws FormatException
                         // and the whole table fails.
-                        _MAX_DOWNLOAD_MB = Convert.ToInt32( tempData.Substring(str_MAX_DOWNLOAD_MB.Length));
+                        _MAX_DOWNLOAD_MB = Convert.ToInt32( line.Substring(str_MAX_DOWNLOAD_MB.Length));
                         continue;
                     }
 
                     //設定下載最大MB數(必須大於此值)
-                    if (tempData.Length >= str_MAX_DOWNLOAD_LARGE_MB.Length && tempData.Substring(0, str_MAX_DOWNLOAD_LARGE_MB.Length) == str_MAX_DOWNLOAD_LARGE_MB)
+                    if (line.Length >= str_MAX_DOWNLOAD_LARGE_MB.Length && line.Substring(0, str_MAX_DOWNLOAD_LARGE_MB.Length) == str_MAX_DOWNLOAD_LARGE_MB)
                     {
-                        _MAX_DOWNLOAD_LARGE_MB = Convert.ToInt32(tempData.Substring(str_MAX_DOWNLOAD_LARGE_MB.Length));
+                        _MAX_DOWNLOAD_LARGE_MB = Convert.ToInt32(line.Substring(str_MAX_DOWNLOAD_LARGE_MB.Length));
                         continue;
                     }
 
-                    if (tempData.Length >= str_DOWNLOAD_LARGE_STARTPATCH_MB.Length && tempData.Substring(0, str_DOWNLOAD_LARGE_STARTPATCH_MB.Length) == str_DOWNLOAD_LARGE_STARTPATCH_MB)
+                    if (line.Length >= str_DOWNLOAD_LARGE_STARTPATCH_MB.Length && line.Substring(0, str_DOWNLOAD_LARGE_STARTPATCH_MB.Length) == str_DOWNLOAD_LARGE_STARTPATCH_MB)
                     {
-                        _DOWNLOAD_LARGE_STARTPATCH_MB = Convert.ToInt32(tempData.Substring(str_DOWNLOAD_LARGE_STARTPATCH_MB.Length));
+                        _DOWNLOAD_LARGE_STARTPATCH_MB = Convert.ToInt32(line.Substring(str_DOWNLOAD_LARGE_STARTPATCH_MB.Length));
                         continue;
                     }
 
 
                     //設定下載時若大於3G的檔案則改為1
-                    if (tempData.Length >= str_DOWNLOAD_EMPTY.Length && tempData.Substring(0, str_DOWNLOAD_EMPTY.Length) == str_DOWNLOAD_EMPTY)
+                    if (line.Length >= str_DOWNLOAD_EMPTY.Length && line.Substring(0, str_DOWNLOAD_EMPTY.Length) == str_DOWNLOAD_EMPTY)
                     {
                         // DOWNLOAD_EMPTY and DOWNLOAD_FORCE are kept as raw strings. Keys that
                         // never appear stay null, and missing integers stay 0.
-                        _DOWNLOAD_EMPTY = tempData.Substring(str_DOWNLOAD_EMPTY.Length);
+                        _DOWNLOAD_EMPTY = line.Substring(str_DOWNLOAD_EMPTY.Length);
                         continue;
                     }
 
                     //設定下載時強制全部下載
-                    if (tempData.Length >= str_DOWNLOAD_FORCE.Length && tempData.Substring(0, str_DOWNLOAD_FORCE.Length) == str_DOWNLOAD_FORCE)
+                    if (line.Length >= str_DOWNLOAD_FORCE.Length && line.Substring(0, str_DOWNLOAD_FORCE.Length) == str_DOWNLOAD_FORCE)
                     {
-                        _DOWNLOAD_FORCE = tempData.Substring(str_DOWNLOAD_FORCE.Length);
+                        _DOWNLOAD_FORCE = line.Substring(str_DOWNLOAD_FORCE.Length);
                         continue;
                     }
                 }
@@ -191,9 +191,9 @@ namespace DoPatch.Tables
                     streamReader.Close();
                 }
 
-                if (compressed != null)
+                if (decoded != null)
                 {
-                    compressed.Close();
+                    decoded.Close();
                 }
             }
         }
@@ -246,8 +246,8 @@ namespace DoPatch.Tables
         public string DOWNLOAD_FORCE
         { get { return _DOWNLOAD_FORCE; } }
 
-        List<string> _DelectList;
-        public List<string> DelectList
-        { get { return _DelectList; } }
+        List<string> _DeleteList;
+        public List<string> DeleteList
+        { get { return _DeleteList; } }
     }
 }

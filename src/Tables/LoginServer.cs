@@ -141,10 +141,7 @@ namespace DoPatch.Tables
 
             for (int i = 0; i < _LoginServerNum; i++)
             {
-                LoginServerInfo temp = 
-                    new LoginServerInfo(CSVTable[startRow + i][1], CSVTable[startRow + i][2]);
-
-                _LoginServerInfos[i] = temp;
+                _LoginServerInfos[i] = new LoginServerInfo(CSVTable[startRow + i][1], CSVTable[startRow + i][2]);
             }
         }
 
@@ -152,9 +149,7 @@ namespace DoPatch.Tables
         public string GetLoginServerIP()
         {
             string result = string.Empty;
-            BoolSelectGroupType gType = BoolSelectGroup;
-            
-            switch (gType)
+            switch (BoolSelectGroup)
             {
                 case BoolSelectGroupType.SelectFirstServer:
                     try
@@ -212,9 +207,7 @@ namespace DoPatch.Tables
         public string GetUnityLoginServerIP()
         {
             string result = string.Empty;
-            BoolSelectGroupType gType = BoolSelectGroup;
-
-            switch (gType)
+            switch (BoolSelectGroup)
             {
                 case BoolSelectGroupType.SelectFirstServer:
                     try
@@ -272,9 +265,7 @@ namespace DoPatch.Tables
         public string GetUnityLoginServerPort()
         {
             string result = string.Empty;
-            BoolSelectGroupType gType = BoolSelectGroup;
-
-            switch (gType)
+            switch (BoolSelectGroup)
             {
                 case BoolSelectGroupType.SelectFirstServer:
                     try

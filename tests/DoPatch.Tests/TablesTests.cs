@@ -95,9 +95,9 @@ namespace DoPatch.Tests
                 Assert.Equal("http://127.0.0.1/old", table.SEMI_WEB_ADDRESS);
                 Assert.Equal("http://127.0.0.1/register", table.WEB_ADDRESS_REGISTER);
                 Assert.Equal(30, table.MAX_DOWNLOAD_MB);
-                Assert.Equal(new[] { "old.txt", "data\\old.dat" }, table.DelectList);
+                Assert.Equal(new[] { "old.txt", "data\\old.dat" }, table.DeleteList);
             }
-            Assert.Null(new DelTable(Write("god_del.txt", "WEB_ADDRESS : x\n", false)).DelectList);
+            Assert.Null(new DelTable(Write("god_del.txt", "WEB_ADDRESS : x\n", false)).DeleteList);
             Assert.Throws<FormatException>(() => new DelTable(Write("god_del.txt", "MAX_DOWNLOAD_MB : many\n", false)));
         }
     }
