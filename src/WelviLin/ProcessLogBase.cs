@@ -28,7 +28,7 @@ namespace WelviLin
         /// <summary>
         /// Timer interval in milliseconds: 10000 means an automatic flush every 10 seconds.
         /// </summary>
-        protected int autoSendSeconds = 10000; //定時上傳時間
+        protected int autoSendInterval = 10000; //定時上傳時間
         /// <summary>
         /// In seconds. A send sooner than 0.1 s after the previous one only calls OnHighFreq; it is
         /// still sent.
@@ -96,7 +96,7 @@ namespace WelviLin
         /// </summary>
         protected ProcessLogBase()
         {
-            UpdateTimer = new Timer(autoSendSeconds);
+            UpdateTimer = new Timer(autoSendInterval);
             UpdateTimer.Elapsed += new ElapsedEventHandler(Update);
             UpdateTimer.Start();
         }
@@ -230,10 +230,10 @@ namespace WelviLin
                     else if (eventLogQueue.Count > 0)
                     {
                         var eventKeyValue = eventLogQueue.Peek();
-                        var logAdd = new T2();
-                        logAdd.Init(eventKeyValue.time, GetGuid(), platform, clientVersion, roleNo, eventKeyValue.IDs, eventKeyValue
+                        var logJson = new T2();
+                        logJson.Init(eventKeyValue.time, GetGuid(), platform, clientVersion, roleNo, eventKeyValue.IDs, eventKeyValue
                             .value);
-                        sendData = Newtonsoft.Json.JsonConvert.SerializeObject(logAdd);
+                        sendData = Newtonsoft.Json.JsonConvert.SerializeObject(logJson);
                         queueType = LogQueueType.Normal;
                     }
                     else
@@ -366,10 +366,10 @@ namespace WelviLin
                     else if (eventLogQueue.Count > 0)
                     {
                         var eventKeyValue = eventLogQueue.Peek();
-                        var logAdd = new T2();
-                        logAdd.Init(eventKeyValue.time, GetGuid(), platform, clientVersion, roleNo, eventKeyValue.IDs, eventKeyValue
+                        var logJson = new T2();
+                        logJson.Init(eventKeyValue.time, GetGuid(), platform, clientVersion, roleNo, eventKeyValue.IDs, eventKeyValue
                             .value);
-                        sendData = Newtonsoft.Json.JsonConvert.SerializeObject(logAdd);
+                        sendData = Newtonsoft.Json.JsonConvert.SerializeObject(logJson);
                         queueType = LogQueueType.Normal;
                     }
                     else
@@ -479,12 +479,12 @@ namespace WelviLin
         /// </summary>
         private void LoadRecordLog()
         {
-            string patchLogPath = "processLog.log";
-            if (File.Exists(patchLogPath))
+            string recordLogPath = "processLog.log";
+            if (File.Exists(recordLogPath))
             {
                 try
                 {
-                    using (StreamReader read = new StreamReader(patchLogPath, Encoding.UTF8))
+                    using (StreamReader read = new StreamReader(recordLogPath, Encoding.UTF8))
                     {
                         string line;
                         while ((line = read.ReadLine()) != null)
@@ -492,7 +492,7 @@ namespace WelviLin
                             lastEventLogQueue.Enqueue(line);
                         }
                     }
-                    File.Delete(patchLogPath);
+                    File.Delete(recordLogPath);
 
                     if (!isSending)
                     {
@@ -512,20 +512,20 @@ namespace WelviLin
         /// </summary>
         private void SaveRecordLog()
         {
-            string patchLogPath = "processLog.log";
+            string recordLogPath = "processLog.log";
             try
             {
                 string line;
-                if (File.Exists(patchLogPath))
+                if (File.Exists(recordLogPath))
                 {
-                    using (StreamReader read = new StreamReader(patchLogPath, Encoding.UTF8))
+                    using (StreamReader read = new StreamReader(recordLogPath, Encoding.UTF8))
                     {
                         while ((line = read.ReadLine()) != null)
                         {
                             lastEventLogQueue.Enqueue(line);
                         }
                     }
-                    File.Delete(patchLogPath);
+                    File.Delete(recordLogPath);
                 }
                 // With nothing to keep, the old file has already been deleted and no new file is
                 // written.
@@ -533,7 +533,7 @@ namespace WelviLin
                 {
                     return;
                 }
-                using (StreamWriter sw = new StreamWriter(patchLogPath, false, Encoding.UTF8))
+                using (StreamWriter sw = new StreamWriter(recordLogPath, false, Encoding.UTF8))
                 {
                     while (lastEventLogQueue.Count > 0)
                     {
@@ -543,9 +543,9 @@ namespace WelviLin
                     while (eventLogQueue.Count > 0)
                     {
                         var eventKeyValue = eventLogQueue.Dequeue();
-                        var logAdd = new T2();
-                        logAdd.Init(eventKeyValue.time, GetGuid(), platform, clientVersion, roleNo, eventKeyValue.IDs, eventKeyValue.value);
-                        line = Newtonsoft.Json.JsonConvert.SerializeObject(logAdd);
+                        var logJson = new T2();
+                        logJson.Init(eventKeyValue.time, GetGuid(), platform, clientVersion, roleNo, eventKeyValue.IDs, eventKeyValue.value);
+                        line = Newtonsoft.Json.JsonConvert.SerializeObject(logJson);
                         sw.WriteLine(line);
                     }
                 }
@@ -783,7 +783,7 @@ namespace WelviLin
                 }
                 _event = new EventKeyValue(nowTime, IDs, valueStr);
             }
-            else if (_event != null && value != null)
+            else if (value != null)
             {
                 _event.SetValue(value.ToString());
             }
