@@ -192,17 +192,17 @@ namespace DoPatch
             // Config.csvZ resolve against it.
             _currDir = DriverHelper.SetCurrDir(out constErrMess);
             bool createNew = true;
-            bool mutexSucess = false;
+            bool mutexSuccess = false;
             try
             {
                 
                 /*建立Menex 防止重複開啟*/
                 mutex = new Mutex(true, "Global\\" + appGuid, out createNew);
-                mutexSucess = true;
+                mutexSuccess = true;
             }
             catch
             {
-                mutexSucess = false;
+                mutexSuccess = false;
             }
            
             // This is false only when the mutex already existed, which means another copy is
@@ -210,7 +210,7 @@ namespace DoPatch
             if (createNew)
             {
                 PatchDebug.FirstLog("Patch程式開始執行");
-                if(!mutexSucess)
+                if(!mutexSuccess)
                 {
                     PatchDebug.Log("建立Mutex失敗");
                 }

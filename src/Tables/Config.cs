@@ -304,10 +304,10 @@ namespace DoPatch.Tables
 						case 19:
 							// Only the exact text "0" gives false; any other value, including an
 							// empty cell, gives true. The same rule holds for every flag below.
-							this._Auto_Patch = ConfigData[i][1] == "0" ? false : true;
+							this._Auto_Patch = ConfigData[i][1] != "0";
 							break;
 						case 20:
-							this._Auto_Run = ConfigData[i][1] == "0" ? false : true;
+							this._Auto_Run = ConfigData[i][1] != "0";
 							break;
 						case 21:
 							this._License_Width1 = Convert.ToInt32(ConfigData[i][1]);
@@ -328,13 +328,13 @@ namespace DoPatch.Tables
 							this._Html_Height3 = Convert.ToInt32(ConfigData[i][1]);
 							break;
 						case 27:
-							this._Html_Show3 = ConfigData[i][1] == "0" ? false : true;
+							this._Html_Show3 = ConfigData[i][1] != "0";
 							break;
 						case 28:
-							this._MoveWindow = ConfigData[i][1] == "0" ? false : true;
+							this._MoveWindow = ConfigData[i][1] != "0";
 							break;
 						case 29:
-							this._UseSkinMagic = ConfigData[i][1] == "0" ? false : true;
+							this._UseSkinMagic = ConfigData[i][1] != "0";
 							break;
 						case 30:
 							this._SkinMagicFile = ConfigData[i][1];

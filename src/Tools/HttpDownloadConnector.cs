@@ -332,11 +332,11 @@ namespace DoPatch.Tools
             System.Random rand = new System.Random();
             for (int i = 0; i < randNum.Length; i++)
             {
-                int temp = rand.Next(serverPaths.Length - i);
+                int idx = rand.Next(serverPaths.Length - i);
 
-                randNum[i] = seedArray[temp];
+                randNum[i] = seedArray[idx];
 
-                for (int j = temp; j < seedArray.Length - 1; j++)
+                for (int j = idx; j < seedArray.Length - 1; j++)
                 {
                     seedArray[j] = seedArray[j + 1];
                 }
