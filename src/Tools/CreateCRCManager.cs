@@ -303,7 +303,8 @@ namespace DoPatch.Tools
                 UITimer.Stop();
             }
 
-            // The timer's abort branch no longer runs, so the worker is stopped here.
+            // The timer was stopped above, so its abort branch does not run: the worker is stopped
+            // here.
             if (childThread != null)
             {
                 childThread.Abort();
